@@ -1,0 +1,43 @@
+using Tornenor.Base.Properties;
+
+namespace WelreTro.View.Status
+{
+    using System;
+    using System.Diagnostics;
+    using System.Windows;
+    using Tornenor.Expression.Controls;
+
+    /// <summary>
+    /// Debug.xaml的交互逻辑
+    /// </summary>
+    public partial class Debug
+    {
+        public Debug()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Opens the current user's per-user Startup folder in Explorer, built under the roaming
+        /// application data path.
+        /// </summary>
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+            string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +
+                         @"\Microsoft\Windows\Start Menu\Programs\Startup";
+            Process.Start("explorer", dir);
+        }
+
+        private void SetLanguage_OnClick(object sender, RoutedEventArgs e)
+        {
+            // Toggles by the button's current content: only the exact text "zh-CN" switches to
+            // "en-US"; any other content, including the default "Language", saves "zh-CN".
+            Settings.Default.Language = ((string)LangButton.Content) == "zh-CN" ? "en-US" : "zh-CN";
+            // Persists to user settings so the choice applies on the next start; the running
+            // window is not re-localized.
+            Settings.Default.Save();
+            FXMessageManager.Instance().Show("Language", "Language was changed。 Please soon restart.",
+                                             MessageBoxButton.OK, MessageBoxImage.Asterisk);
+        }
+    }
+}
