@@ -20,7 +20,7 @@ namespace Com.Tornenor.Net.Connection
             messagePack = new WfMessagePack();
             WfMessage loginMsg = new WfMessage();
             loginMsg.SystemNo = (short)SystemNo.SYSTEM;
-            loginMsg.EventType = (short)0;
+            loginMsg.EventType = (byte)0;
 
             WfMessageUnit unit = new WfMessageUnit();
             Dictionary<string, string> oneMegData = new Dictionary<string, string>();
@@ -38,13 +38,13 @@ namespace Com.Tornenor.Net.Connection
 
             //心跳消息
             WfMessage heartbeatMsg = new WfMessage();
-            heartbeatMsg.EventType = (short)1;
+            heartbeatMsg.EventType = (byte)1;
             heartbeatMsg.SystemNo = (short)SystemNo.HEART_BEAT;
             this.heartBeatMessage = heartbeatMsg;
             FilterChain.AddLast("SystemFilter-" + Guid.NewGuid().ToString("D"), new TradeFilter(this));
         }
 
-        public string SessionId { get; private set; }
+        public string SessionId { get; private set; } = Guid.NewGuid().ToString("N");
 
         public override IMessagePack MessagePack
         {

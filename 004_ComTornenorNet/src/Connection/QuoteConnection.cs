@@ -3,13 +3,9 @@ using Com.Tornenor.Net.Config;
 using Com.Tornenor.Net.Filter;
 using Com.Tornenor.Net.Message;
 using Com.Tornenor.Net.Handler;
-using Com.Tornenor.Net.Transport.Socket2;
 using Com.Tornenor.Net.Message.Quote;
-using Com.Tornenor.Net.Future;
 using Com.Tornenor.Net.Filter.Impl;
-using Com.Tornenor.Net.Message.FIX;
 using Com.Tornenor.Net.Protocol.Quote.Init;
-using Com.Tornenor.Net.Protocol.Quote.ChannelHead;
 using Com.Tornenor.Net.Protocol.Quote;
 
 using Com.Tornenor.Net.Protocol.Quote.Login;

@@ -124,7 +124,7 @@ namespace Com.Tornenor.Net.Message.Quote
                 case 0x8001:
                     var data = new TransZipData(buffer, offset);
                     if (data.Success)
-                        return BuildAnswerData(data.Stream, offset);
+                        return BuildAnswerData(data.Stream, 0);
                     break;
                 default:
                     answerData = new QuoteAnswerData(msgId);

@@ -97,7 +97,8 @@ namespace Com.Tornenor.Net.Message.Quote
             }
             else
             {
-                // Without encryption the body is parsed in place, with no copy.
+                // Without encryption the body is parsed from this frame only, header kept.
+                Array.Resize(ref buffer, start + size);
                 message = BuildAnswerData(buffer, start);
             }
             // Offset moves forward by the whole frame, header plus body, even when the encrypted
@@ -130,7 +131,7 @@ namespace Com.Tornenor.Net.Message.Quote
             // flag tells later parsing that no frame header is left.
             if (0x8001 == msgId)
             {
-                var data = new TransZipData(buffer, offset);
+                var data = new TransZipData(buffer, offset - 2);
                 buffer = data.Stream;
             }
             var quoteMessage = new QuoteMessage(buffer) { IsAfterDescompress = 0x8001 == msgId };

@@ -15,6 +15,8 @@ namespace Com.Tornenor.Net.Protocol.Quote
         /// </summary>
         public const int LENGTH = 16;
 
+        public const int DataHeadLength = LENGTH;
+
         /// <summary>
         /// 类型
         /// 每次客户端发出的请求会被服务器端返回同样的类型，这样，客户端就可以根据类型处理返回的包

@@ -68,16 +68,16 @@ namespace Com.Tornenor.Net.Protocol.Quote
                 buffer1 = EncryptUtils.Encrypt(buffer1);
                 int length1 = buffer1.Length;
                 var buf1 = new byte[8 + length1];
-                buf1.CopyTo(EncryptHeader, ref offset);
+                EncryptHeader.CopyTo(buf1, ref offset);
                 buf1.CopyTo(length1, ref offset);
-                buf1.CopyTo(buffer1, ref offset);
+                buffer1.CopyTo(buf1, ref offset);
                 return buf1;
             }
             int length = Content.Length;
             var buf = new byte[8 + length];
-            buf.CopyTo(Header, ref offset);
+            Header.CopyTo(buf, ref offset);
             buf.CopyTo(length, ref offset);
-            buf.CopyTo(Content, ref offset);
+            Content.CopyTo(buf, ref offset);
             return buf;
         }
 

@@ -14,9 +14,7 @@ namespace Com.Tornenor.Net.Protocol.Quote.Finance
         public HisFinanceData(byte[] buffer, int offset = 0)
         {
             BufferUtilities.CheckBuffer(buffer, GetType(), offset, LENGTH);
-            // Only 2 bytes are read for the date, so the floats start at byte 2, not byte 4, while
-            // LENGTH still moves forward by 160.
-            Date = buffer.GetUInt16(ref offset);
+            Date = buffer.GetUInt32(ref offset);
             Data = new float[39];
 
             for (int i = 0; i < 39; i++)

@@ -8,7 +8,8 @@ namespace Com.Tornenor.Net.Protocol.Quote.Login
     public class AnsLogin : QuoteAnswerData
     {
         public AnsLogin(byte[] buffer, int offset = 0) : base(buffer, offset) { }
-        public AnsLogin(DataHead dataHead, byte[] buffer, int offset = 0) : base(dataHead, buffer, offset) 
+        public AnsLogin(DataHead dataHead, byte[] buffer, int offset = 0) : base(dataHead, buffer, offset) { }
+        protected override void Construct(byte[] buffer, int offset)
         {
             // The low 2 bits hold the error code and the rest the size: 0x0D gives error 1 and
             // size 3.

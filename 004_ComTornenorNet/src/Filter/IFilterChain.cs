@@ -1,0 +1,12 @@
+namespace Com.Tornenor.Net.Filter
+{
+    /// <summary>
+    /// 过滤链.
+    /// </summary>
+    public interface IFilterChain
+    {
+        ISession Session { get; }
+
+        void AddLast(string name, IFilter filter);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Com.Tornenor.Net.Message
+{
+    /// <summary>
+    /// 收发的消息.
+    /// </summary>
+    public interface IMessage
+    {
+    }
+}
