@@ -1,0 +1,9 @@
+namespace Tornenor.Base.API
+{
+    /// <summary>
+    /// 标记通知界面.
+    /// </summary>
+    public interface INotify
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Tornenor.Base.Common
+{
+    /// <summary>
+    /// 买卖方向.
+    /// </summary>
+    public enum BuyOrSell
+    {
+        Buy,
+        Sell
+    }
+}

@@ -1,0 +1,11 @@
+namespace Tornenor.Base.Common
+{
+    /// <summary>
+    /// 委托方向代码.
+    /// </summary>
+    public class CoreConstant
+    {
+        public const string EntrustBsBuy = "EntrustBsBuy";
+        public const string EntrustBsSell = "EntrustBsSell";
+    }
+}

@@ -1,0 +1,7 @@
+namespace Tornenor.Base.Common
+{
+    /// <summary>
+    /// 无参数的通知.
+    /// </summary>
+    public delegate void VoidDelegate();
+}

@@ -1,0 +1,12 @@
+namespace Tornenor.Base.Common
+{
+    /// <summary>
+    /// 登录用户信息中的账户字段名.
+    /// </summary>
+    public class XConstants
+    {
+        public const string AccountType = "AccountType";
+        public const string FundAcc = "FundAcc";
+        public const string Uid = "Uid";
+    }
+}

@@ -1,0 +1,10 @@
+namespace Tornenor.Base.Order
+{
+    /// <summary>
+    /// 委托属性值.
+    /// </summary>
+    public class PublicResource
+    {
+        public const string IsForeignExchange = "IsForeignExchange";
+    }
+}

@@ -1,0 +1,29 @@
+using Tornenor.Base.Properties;
+using Xunit;
+
+namespace WelreTro.Tests.Base
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void SavedValueIsReadBackAfterReload()
+        {
+            var settings = Settings.Default;
+            var old = settings.DefaultTradeSite;
+            try
+            {
+                settings.DefaultTradeSite = "site-under-test";
+                settings.Save();
+                settings.DefaultTradeSite = "changed";
+                settings.Reload();
+
+                Assert.Equal("site-under-test", settings.DefaultTradeSite);
+            }
+            finally
+            {
+                settings.DefaultTradeSite = old;
+                settings.Save();
+            }
+        }
+    }
+}
