@@ -3,7 +3,6 @@ using Tornenor.Indicator.Core;
 using Tornenor.Base.API;
 
 using Tornenor.Base.Common;
-using Tornenor.Base.ExData;
 using Tornenor.Base.Util;
 
 namespace Tornenor.Indicator

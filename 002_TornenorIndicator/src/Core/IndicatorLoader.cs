@@ -335,9 +335,17 @@ namespace Tornenor.Indicator.Core
             List<Type> types = new List<Type>();
             try
             {
-                // If GetTypes throws, for example when a dependency is missing, the whole assembly
-                // contributes no types, not just the ones that failed.
-                Type[] assemblys = assembly.GetTypes(); //得到所有Types
+                // If some types can't be loaded, for example IndicatorOut where WPF is missing, the
+                // types that did load are still searched.
+                Type[] assemblys;
+                try
+                {
+                    assemblys = assembly.GetTypes(); //得到所有Types
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    assemblys = ex.Types.Where(type => type != null).ToArray();
+                }
 
                 for (var i = 0; i < assemblys.GetLength(0); i++) //遍历Type[]
                 {

@@ -1,0 +1,4 @@
+namespace Tornenor.Base.API
+{
+    public delegate void DebugDelegate(string msg);
+}
