@@ -704,18 +704,26 @@ namespace Tornenor.Quote
             switch (message.Type)
             {
                 case MessageType.GotPortfolioAdd:
+                case MessageType.AddPortfolio:
                     OnAddPortfolio((string) message.Data);
                     break;
                 case MessageType.GotPortfolioRemove:
+                case MessageType.RemovePortfolio:
                     OnRemovePortfolio((string) message.Data);
                     break;
                 case MessageType.GotTrendRequest:
+                case MessageType.FocusNewGPDM:
+                case MessageType.ChangePortfolioStock:
                     OnForwardTrend(((SymbolField) message.Data).Symbol);
                     break;
                 case MessageType.GotCandleRequest:
                     OnForwardCandle(((SymbolField) message.Data).Symbol);
                     break;
                 case MessageType.GotTickRequest:
+                case MessageType.ForwardTickData:
+                case MessageType.KeepSymbolTrend:
+                case MessageType.TransformView:
+                case MessageType.QuoteTickStatisitc:
                     string symbol = ((SymbolField) message.Data).Symbol;
                     Security sec = QuoteCacheInstance.Instance().GetSecurity(symbol);
                     // Index securities get neither the tick view nor the price distribution view.
@@ -728,16 +736,20 @@ namespace Tornenor.Quote
                     }
                     break;
                 case MessageType.GotReturnQuote:
+                case MessageType.ACTION_FORWARD_PAGEOLD:
                     SetViewHidden(ViewTick);
                     SetFocus();
                     break;
                 case MessageType.GotIncreaseRequest:
+                case MessageType.ComprehensiveRankingList:
                     SortByIncrease();
                     break;
                 case MessageType.GotIncreaseRequestSp:
+                case MessageType.SingleItemComprehensiveRankingList:
                     SortByIncreaseSp();
                     break;
                 case MessageType.GotGenSortUpRequest:
+                case MessageType.OfferComprehensiveRankingList:
                     // Any open general sort windows are closed first so that only one, in the
                     // requested direction, stays open.
                     int countUp = Application.Current.Windows.OfType<GeneralSortWindow>().Count();
@@ -753,6 +765,7 @@ namespace Tornenor.Quote
                     wSu.Show();
                     break;
                 case MessageType.GotGenSortDownRequest:
+                case MessageType.SingleItemOfferComprehensiveRankingList:
                     int countDown = Application.Current.Windows.OfType<GeneralSortWindow>().Count();
                     if (countDown > 0)
                     {
@@ -792,6 +805,8 @@ namespace Tornenor.Quote
 
                     break;
                 case MessageType.GotMultiPeriodQuoteRequest:
+                case MessageType.ForwardMultiPeriodChart:
+                case MessageType.OpenMultiCycle:
                     SetViewVisible(ViewMultiPeriodChart);
                     SetCurView(ViewMultiPeriodChart);
                     // Views are switched before the security is looked up, so an unknown symbol
@@ -800,6 +815,7 @@ namespace Tornenor.Quote
                     ViewMultiPeriodChart.Init(multiPeriodSec);
                     break;
                 case MessageType.GotMultiPeriodQuoteReturnRequest:
+                case MessageType.BackForward:
                     SetViewHidden(ViewMultiPeriodChart);
                     SetFocus();
                     break;
@@ -837,6 +853,11 @@ namespace Tornenor.Quote
                     }
                     break;
                 case MessageType.GotPriceDistributionRequest:
+                case MessageType.ForwardPriceDistribute:
+                case MessageType.ACTION_FORWARD_PRICEDIST:
+                case MessageType.KeepSymbolF9:
+                case MessageType.GotoPriceDistribute:
+                case MessageType.QuoteStatisticsPriceDistribute:
                     string symbol7 = ((SymbolField) message.Data).Symbol;
                     Security sec7 = QuoteCacheInstance.Instance().GetSecurity(symbol7);
                     if (sec7 != null && !sec7.IsIndex())
@@ -855,6 +876,7 @@ namespace Tornenor.Quote
                     DrawingToolEngine.GetInstance().ShowToolAssistant();
                     break;
                 case MessageType.GotCycleSet:
+                case MessageType.CycleSet:
                     OnForwardKCycle(((SymbolField) message.Data).Symbol);
                     break;
                 case MessageType.GotStageRankingShow: //显示阶段排名助手界面
@@ -866,16 +888,19 @@ namespace Tornenor.Quote
                     StageRankingAssistant.GetInstance().ShowDialog();
                     break;
                 case MessageType.GotStageRankingRequest:
+                case MessageType.StageRankingAssistant_OK:
                     SetViewVisible(StageRanking);
                     StageRanking.SetFocus();
                     StageRanking.Init((StageRankingAssistModel) message.Data);
                     SetCurView(StageRanking);
                     break;
                 case MessageType.GotStageRankingReturnRequest:
+                case MessageType.StageRankingBack:
                     SetViewHidden(StageRanking);
                     SetFocus();
                     break;
                 case MessageType.GotTrendReturnRequest:
+                case MessageType.PagePrev:
                     SetViewHidden(ViewTrend);
                     SetFocus();
                     break;
@@ -884,6 +909,7 @@ namespace Tornenor.Quote
                     SetFocus();
                     break;
                 case MessageType.GotSectionStatisticalSettingShow:
+                case MessageType.HandleSectionStatistical:
                     int configCount1 = Application.Current.Windows.OfType<SectionStatisticalTrend>().Count();
                     // Each statistics dialog opens only when none of its kind is already open;
                     // otherwise the message is dropped.

@@ -201,7 +201,7 @@ namespace Tornenor.Quote.Core
             }
             // The message goes out for new marks and for changed ones alike. Nothing is written to
             // disk here; SaveMarked does that.
-            Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.UPDATEAREALIST, info));
+            Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.MarkedChange, info));
         }
         /// <summary>
         /// Types 1 to 6 map to the circled digits. Every other value, including 0, gives an empty
@@ -248,7 +248,7 @@ namespace Tornenor.Quote.Core
             if (info != null)
             {
                 MarkedCodeInfoList.Remove(info);
-                Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.REMOVEAREAINFO, info));
+                Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.MarkedRemove, info));
             }
         }
         #endregion

@@ -15,6 +15,7 @@ using Com.Tornenor.Net.Protocol.Quote.StockTick;
 using Com.Tornenor.Net.Protocol.Quote.Trend;
 using Com.Tornenor.Net.Protocol.Quote.Utilities;
 using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
 using Tornenor.Base.API;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
@@ -196,14 +197,17 @@ namespace Tornenor.Quote.Core
             }
         }
 
+        /// <summary>
+        /// 应答在界面线程上处理: 证券缓存在界面线程上重建, 界面在 Got* 中直接读取自身状态.
+        /// </summary>
         private void QuoteMessageReceived(object sender, NetEventArgs e)
         {
-            HandleAnswer(e.Message, false);
+            DispatcherHelper.CheckBeginInvokeOnUI(() => HandleAnswer(e.Message, false));
         }
 
         private void QuoteSpMessageReceived(object sender, NetEventArgs e)
         {
-            HandleAnswer(e.Message, true);
+            DispatcherHelper.CheckBeginInvokeOnUI(() => HandleAnswer(e.Message, true));
         }
 
         #endregion

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Tornenor.Quote.Common;
-using Tornenor.Quote.Controller;
 using Tornenor.Quote.Core;
 using Tornenor.Base.Core;
 using GalaSoft.MvvmLight.Messaging;

@@ -252,10 +252,8 @@ namespace Tornenor.Quote.View.QuoteGroup
                         // check below may move it.
                         Sort(SortField, false);
 
-                        // This test can never be true, because no id is below BeginRowId and above
-                        // EndRowId at once. A selection that scrolled away is therefore kept, and
-                        // the block below scrolls it back into view.
-                        if (CurRowId < BeginRowId && CurRowId > EndRowId)
+                        // A selection that the re-sort moved out of the visible rows is cleared.
+                        if (CurRowId < BeginRowId || CurRowId > EndRowId)
                         {
                             SetRowSelect(-1);
                         }
