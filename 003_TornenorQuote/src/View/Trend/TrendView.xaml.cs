@@ -128,12 +128,12 @@ namespace Tornenor.Quote.View.Trend
                 }
                 else if (message.Type == MessageType.RemovePortfolio)
                 {
-                    portfolio.Content = "－" + CoreResource.GetString("Portfolio");
+                    portfolio.Content = "＋" + CoreResource.GetString("Portfolio");
                     return;
                 }
                 else if (message.Type == MessageType.AddPortfolio)
                 {
-                    portfolio.Content = "＋" + CoreResource.GetString("Portfolio");
+                    portfolio.Content = "－" + CoreResource.GetString("Portfolio");
                     return;
                 }
                 else if (message.Type == MessageType.OnHisTrendData)
@@ -890,6 +890,7 @@ namespace Tornenor.Quote.View.Trend
             
             canvasNew.CurrSecurity = _canvas.CurrSecurity;
             canvasNew.MultHisDate = date;
+            canvasNew.PrevClose = prevClose;
             canvasNew.IsMultHisTrend = true;
             canvasNew.HasMultHisTrend = true;
             // Filling the new canvas and recomputing the shared range are posted to the dispatcher

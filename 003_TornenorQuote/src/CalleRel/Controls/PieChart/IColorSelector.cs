@@ -1,6 +1,6 @@
 using System.Windows.Media;
 
-namespace CalleRel.CalleRel.PieChart
+namespace CalleRel.Controls.PieChart
 {
     /// <summary>
     /// Selector for determining fill color per data point. Custom defined when binding to a ViewModel.
