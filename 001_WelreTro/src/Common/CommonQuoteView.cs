@@ -7,7 +7,6 @@ using Tornenor.Base.API;
 using Tornenor.Base.Common;
 using Com.Tornenor.Net.Protocol.Quote.Candlestick;
 using GalaSoft.MvvmLight.Messaging;
-using TornenorControl.Common;
 using WelreTro.Core;
 using Tornenor.Indicator;
 using System.Threading;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Tornenor.Base.Common;
+using Tornenor.Base.Core;
 using WelreTro.Core;
 using WelreTro.Core.Language;
 
@@ -201,9 +202,9 @@ namespace WelreTro.Core
         {
             if (dataset.OtherInfos != null && dataset.OtherInfos.ContainsKey(Constants.ENTRUST_TOKEN))
             {
-                // For function 330503 the account is taken from the first result row; every other
-                // function stores the token under the user token instead.
-                if (dataset.FuncNo == "330503")
+                // For the single-product login the account is taken from the first result row;
+                // every other function stores the token under the user token instead.
+                if (dataset.FuncNo == Define.USER_LOGIN_SINGLE_PRODUCT)
                 {
                     if (dataset.Value != null)
                     {

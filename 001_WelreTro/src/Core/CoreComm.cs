@@ -730,6 +730,7 @@ namespace WelreTro.Core
                         // login reply.
                         string clientId = dataset.Value[0]["CLIENT_ID"];
                         CoreCache.Instance().AddNewUser(clientId);
+                        dataset.Value[0]["Account"] = clientId;
                         CoreCache.Instance().AddUserInfo(dataset.Value[0], true);
                         CoreCache.Instance().SetEntrustToken(dataset);
 
@@ -1202,8 +1203,8 @@ namespace WelreTro.Core
         //持仓:单产品持仓预览列表
         public void ReqSpQueryPosition(string stockCode = "", string senderId = "")
         {
-            // The stockCode argument is not placed in the request.
             var map = new Dictionary<string, object>();
+            map["STOCK_CODE"] = stockCode;
             SendSinglePruductTradeRequest(map, Define.QUERY_POSITION_SINGLE_PRODUCT, senderId);
         }
 

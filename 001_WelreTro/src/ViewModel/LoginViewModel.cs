@@ -22,12 +22,12 @@ namespace WelreTro.ViewModel
         /// Sent on the default messenger with this view model as the token after a successful
         /// login, so only receivers registered for this sender's token react.
         /// </summary>
-        public const string LoginCorrect = "loginCorrect";
+        public const string LoginCorrect = "CloseLogin";
         /// <summary>
         /// Sent whenever the verification code must be regenerated: after a mismatched code and
         /// after a rejected login.
         /// </summary>
-        public const string CreateIdentifyingCode = "createIdentifyingCode";
+        public const string CreateIdentifyingCode = "LoginFailed";
 
         private string _account;
         private string _password;
@@ -221,14 +221,14 @@ namespace WelreTro.ViewModel
             {
                 TextTip = CoreResource.GetString("pubLoginSuccess");
 
-                // Stores the server-returned client_id rather than the typed Account, or an empty
+                // Stores the server-returned CLIENT_ID rather than the typed Account, or an empty
                 // string when remembering is off.
                 Properties.Settings.Default.RememberAccount =
-                    Properties.Settings.Default.IsRememberAccount ? dataset.Value[0]["client_id"] : string.Empty;
+                    Properties.Settings.Default.IsRememberAccount ? dataset.Value[0]["CLIENT_ID"] : string.Empty;
 
                 Messenger.Default.Send(new NotificationMessage(LoginCorrect), this);
 
-                AddHisAccountList(dataset.Value[0]["client_id"]);
+                AddHisAccountList(dataset.Value[0]["CLIENT_ID"]);
             }
             else
             {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using WelreTro.Core;
-using WelreTro.View.Control;
 using WelreTro.ViewModel.Base;
 using WelreTro.Properties;
 
@@ -84,7 +83,7 @@ namespace WelreTro.ViewModel
         }
 
         /// <summary>
-        /// Does nothing before a login has stored client_id. It also does nothing when NextAccount
+        /// Does nothing before a login has stored CLIENT_ID. It also does nothing when NextAccount
         /// returns the current account, for example when only one account exists.
         /// </summary>
         public ICommand ChangeAccount
@@ -93,10 +92,10 @@ namespace WelreTro.ViewModel
             {
                 return new RelayCommand(() =>
                 {
-                    if (CoreCache.Instance().CurrentUserInfo.ContainsKey("client_id"))
+                    if (CoreCache.Instance().CurrentUserInfo.ContainsKey("CLIENT_ID"))
                     {
                         string nextAccount = CoreCache.Instance().NextAccount();
-                        if (nextAccount != CoreCache.Instance().CurrentUserInfo["client_id"])
+                        if (nextAccount != CoreCache.Instance().CurrentUserInfo["CLIENT_ID"])
                         {
                             MessageCenter.Instance().GotMessage(CtrlMessage.CreateMessage(MessageType.ChangeTradeAccount, nextAccount));
                         }

@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Command;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Base.Properties;
-using Tornenor.Control.MahappsMetro;
 using WelreTro.ViewModel.Base;
 
 namespace WelreTro.ViewModel

@@ -335,7 +335,7 @@ namespace WelreTro.ViewModel
                     if (TradeField != null)
                     {
                         FlashTradeField field = TradeField.Value;
-                        if (field.Direction == Direction.THOST_FTDC_D_Buy)
+                        if (field.Direction == BuyOrSell.Buy)
                         {
                             Symbol = field.Symbol;
                             // With no price in the request, control goes to the symbol-entry
@@ -416,13 +416,12 @@ namespace WelreTro.ViewModel
                         }
                         message += CoreResource.GetString("CCR_COLT0266") + quantity + " 手，" + CoreResource.GetString("CCR_COCO0221");
                         // The order is sent only from the dialog callback after OK or Yes, and
-                        // always as an opening order. Closing the dialog any other way sends
-                        // nothing.
+                        // always as a buy. Closing the dialog any other way sends nothing.
                         DialogMessage dialogMessage = new DialogMessage(message, (result) =>
                         {
                             if (result == MessageBoxResult.OK || result == MessageBoxResult.Yes)
                             {
-                                CoreComm.Instance().ReqOrderInsert(Symbol, priceValue, quantity, FieldType.THOST_FTDC_OF_Open, SelectedProp.Value, UniqueId);
+                                CoreComm.Instance().ReqOrderInsert(Symbol, priceValue, quantity, "B", SelectedProp.Value, UniqueId);
                             }
                         });
                         dialogMessage.Caption = CoreResource.GetString("CCR_COCH0005"); /*提示*/

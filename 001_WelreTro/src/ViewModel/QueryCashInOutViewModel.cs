@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight.Threading;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using WelreTro.Core;
-using WelreTro.Language;
 using WelreTro.ViewModel.Base;
 using WelreTro.ViewModel.Model;
 

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using WelreTro.Core;
-using WelreTro.Language;
 using WelreTro.ViewModel.Base;
 using WelreTro.ViewModel.Model;
 

@@ -119,13 +119,13 @@ namespace WelreTro.ViewModel
                 var command = new Action(() =>
                 {
                     // 切换账号
-                    if (CoreCache.Instance().CurrentUserInfo.ContainsKey("loginid"))
+                    if (CoreCache.Instance().CurrentUserInfo.ContainsKey("CLIENT_ID"))
                     {
                         var nextAccount = CoreCache.Instance().NextAccount();
                         // No ChangeTradeAccount message is sent when NextAccount returns the
                         // account already logged in, so a repeated switch to the same login is
                         // never posted.
-                        if (nextAccount != CoreCache.Instance().CurrentUserInfo["loginid"])
+                        if (nextAccount != CoreCache.Instance().CurrentUserInfo["CLIENT_ID"])
                         {
                             MessageCenter.Instance().GotMessage(CtrlMessage.CreateMessage(MessageType.ChangeTradeAccount, nextAccount));
                         }
@@ -154,7 +154,7 @@ namespace WelreTro.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveAccount(string account)
         {
-            for (int i = 0; i < AccountDataList.Count; i++)
+            for (int i = AccountDataList.Count - 1; i >= 0; i--)
             {
                 if (account.Equals(AccountDataList[i].AccountNum))
                 {

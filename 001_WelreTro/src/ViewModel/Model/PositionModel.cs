@@ -2,7 +2,6 @@ using Tornenor.Base.Const;
 using Tornenor.Base.Util;
 using System;
 using System.Collections.Generic;
-using Tornenor.Base.Define;
 
 
 
