@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using Tornenor.Base.API;
+using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Base.Order;
 using Tornenor.Expression;

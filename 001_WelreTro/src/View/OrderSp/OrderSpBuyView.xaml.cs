@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WelreTro.Model;
 using WelreTro.Common;
 using WelreTro.Core;
 using GalaSoft.MvvmLight.Messaging;
@@ -15,7 +14,6 @@ using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Expression;
 using Tornenor.Expression.Controls;
-using Tornenor.Quote.Client.Util;
 
 namespace WelreTro.View.OrderSp
 {

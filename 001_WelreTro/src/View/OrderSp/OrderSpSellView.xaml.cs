@@ -7,11 +7,8 @@ using System.Windows.Input;
 using Tornenor.Base.API;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
-using Tornenor.Base.Trade;
-using Tornenor.Core.Utilities;
 using Tornenor.Expression;
 using Tornenor.Expression.Controls;
-using Tornenor.Expression.Enums;
 using WelreTro.Common;
 
 namespace WelreTro.View.OrderSp

@@ -9,16 +9,11 @@ namespace WelreTro.View.OrderSp
     using WelreTro.Common;
 
     using TornenorControl;
-    using Tornenor.Quote.View.AddHotStock;
     using System.Windows.Forms.Integration;
     using Tornenor.Quote.Core;
     using Tornenor.Indicator;
-    using Tornenor.Base.Binding;
     using Tornenor.Base;
-    using Tornenor.Base.Utility;
     using System.Windows.Controls;
-    using Tornenor.Quote.Security;
-    using Tornenor.Quote.View.OrderBook;
 
     /// <summary>
     /// OrderSpView.xaml 的交互逻辑

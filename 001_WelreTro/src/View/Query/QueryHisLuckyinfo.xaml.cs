@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Threading;
 using WelreTro.Common;
 using WelreTro.Core;
 using WelreTro.XmlConfig;
-using TornenorControl.GridViewOptimization;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Expression;

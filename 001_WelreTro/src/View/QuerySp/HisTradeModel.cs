@@ -23,7 +23,7 @@ namespace WelreTro.View.QuerySp
             set 
             {
                 _businessBalance = value;
-                RaisePropertyChanged("ImageSource");
+                RaisePropertyChanged("BusinessBalance");
             }
         }
 

@@ -155,10 +155,8 @@ namespace WelreTro.View.QuerySp
         {
             if (endDatePicker.Value != null && startDatePicker.Value != null)
             {
-                // The short date pattern "d" follows the current culture, so the text sent depends
-                // on the machine's regional settings.
-                string endDatetime = endDatePicker.Value.Value.ToString("d");
-                string beginDatetime = startDatePicker.Value.Value.ToString("d");
+                string endDatetime = endDatePicker.Value.Value.ToString("yyyyMMdd");
+                string beginDatetime = startDatePicker.Value.Value.ToString("yyyyMMdd");
                 // The reply arrives later through ResSpQueryHisTrade. This handler does not touch
                 // the list itself.
                 CoreComm.Instance().ReqSpQueryHisTrade(beginDatetime, endDatetime, "");
@@ -177,9 +175,9 @@ namespace WelreTro.View.QuerySp
             switch (bs)
             {
                 case CoreConstant.EntrustBsBuy:
-                    return CoreResource.GetString(Language.Buy);
+                    return CoreResource.GetString("BUY");
                 case CoreConstant.EntrustBsSell:
-                    return CoreResource.GetString(Language.Sell);
+                    return CoreResource.GetString("SELL");
                 default:
                     return bs;
             }
