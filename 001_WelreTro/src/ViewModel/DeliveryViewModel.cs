@@ -202,9 +202,9 @@ namespace WelreTro.ViewModel
 
                         MoreBtnText = "更多...";
 
-                        // "DeliveryViewModel" is sent as the position for a first page. The
-                        // next-page commands send a row's PositionStr there instead.
-                        CoreComm.Instance().ReqSpQueryPositionSingleProduct("DeliveryViewModel", limitNum, "", "", "", "");
+                        // An empty position asks for the first page. The next-page commands send
+                        // a row's PositionStr there instead.
+                        CoreComm.Instance().ReqSpQueryPositionSingleProduct("", limitNum, "", "", "", "DeliveryViewModel");
                     }
                 });
             }
@@ -224,7 +224,7 @@ namespace WelreTro.ViewModel
                     // after stale rows.
                     DeliveryItemCollection.Clear();
 
-                    CoreComm.Instance().ReqSpQueryPositionSingleProduct("DeliveryViewModel", limitNum, "", "", "", "");
+                    CoreComm.Instance().ReqSpQueryPositionSingleProduct("", limitNum, "", "", "", "DeliveryViewModel");
                 });
             }
         }
@@ -263,7 +263,7 @@ namespace WelreTro.ViewModel
 
                     DeliveryItemCollection.Clear();
 
-                    CoreComm.Instance().ReqSpQueryPositionSingleProduct("DeliveryViewModel", limitNum, SearchCode, SearchProductCode, SearchProductName, "");
+                    CoreComm.Instance().ReqSpQueryPositionSingleProduct("", limitNum, SearchCode, SearchProductCode, SearchProductName, "DeliveryViewModel");
                 });
             }
         }

@@ -372,7 +372,7 @@ namespace WelreTro.ViewModel
             }
             if (dataset.ReturnCode == 0 && dataset.Value.Count > 0)
             {
-                MoneyAvailable = dataset.Value[0]["cur_cny_cash_last"];
+                MoneyAvailable = dataset.Value[0]["可用金额"];
             }
         }
 
@@ -413,7 +413,7 @@ namespace WelreTro.ViewModel
                     string message = CoreResource.GetString("order_successful") + dataset.Value[0]["desc"];
                     dm = new DialogMessage(message, (result) => {
                         Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.RefreshCurQuerySp, null));
-                        Messenger.Default.Send(new NotificationMessage("clear_escaped_button"),UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(NotifyType.ED_LINK_MI),UniqueId);
                     });
                     dm.Caption = CoreResource.GetString("order_successfully");
                     dm.Button = MessageBoxButton.OK;
@@ -424,7 +424,7 @@ namespace WelreTro.ViewModel
                     string message = dataset.Value[0]["desc"];
                     dm = new DialogMessage(message, (result) =>
                     {
-                        Messenger.Default.Send(new NotificationMessage("set_escaped_button"), UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(NotifyType.LINK_MI_BACK), UniqueId);
                     });
                     dm.Caption = CoreResource.GetString("order_failed");
                     dm.Button = MessageBoxButton.OK;
@@ -438,7 +438,7 @@ namespace WelreTro.ViewModel
             {
                 string message = dataset.ErrorInfo;
                 dm = new DialogMessage(message, (result) => {
-                    Messenger.Default.Send(new NotificationMessage("set_escaped_button"), UniqueId);
+                    Messenger.Default.Send(new NotificationMessage(NotifyType.LINK_MI_BACK), UniqueId);
                 });
                 dm.Caption = CoreResource.GetString("order_failed");
                 dm.Button = MessageBoxButton.OK;

@@ -246,7 +246,7 @@ namespace WelreTro.ViewModel
                                      this.Symbol,
                                      price,
                                      quantity,
-                                     "1",
+                                     "S",
                                      this.SelectedProp.Value,
                                      this.UniqueId
                                      );
@@ -312,11 +312,11 @@ namespace WelreTro.ViewModel
                     dmsg = new DialogMessage(CoreResource.GetString("卖出委托完成，委托号:") + dataset.Value[0]["entrust_no"], (result) =>
                     {
                         // After the success dialog is acknowledged, the current special-segment
-                        // query is refreshed and then the dialog is closed.
+                        // query is refreshed and the price box takes the focus.
                         CtrlMessage sendMsg = CtrlMessage.CreateMessage(MessageType.RefreshCurQuerySp, null);
                         Messenger.Default.Send(sendMsg);
 
-                        Messenger.Default.Send(new NotificationMessage("CloseDialog"), this.UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(ClientConstant.NOTIFY_FOCUS_PRICE), this.UniqueId);
                     });
                     dmsg.Caption = CoreResource.GetString("完成");
                     dmsg.Button = MessageBoxButton.OK;
@@ -326,7 +326,7 @@ namespace WelreTro.ViewModel
                 {
                     dmsg = new DialogMessage(dataset.Value[0]["base_output"], (result) =>
                     {
-                        Messenger.Default.Send(new NotificationMessage("CloseDialog"), this.UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(ClientConstant.NOTIFY_FOCUS_PRICE), this.UniqueId);
                     });
                     dmsg.Caption = CoreResource.GetString("失败");
                     dmsg.Button = MessageBoxButton.OK;
@@ -342,7 +342,7 @@ namespace WelreTro.ViewModel
             {
                 dmsg = new DialogMessage(dataset.ErrorInfo, (result) =>
                 {
-                    Messenger.Default.Send(new NotificationMessage("CloseDialog"), this.UniqueId);
+                    Messenger.Default.Send(new NotificationMessage(ClientConstant.NOTIFY_FOCUS_PRICE), this.UniqueId);
                 });
                 dmsg.Caption = CoreResource.GetString("失败");
                 dmsg.Button = MessageBoxButton.OK;

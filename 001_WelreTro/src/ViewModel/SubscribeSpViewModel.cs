@@ -315,9 +315,9 @@ namespace WelreTro.ViewModel
             {
                 if (dataset.Value.Count > 0)
                 {
-                    // Indexing this directly throws if the row has no KYJE key, unlike the fields
-                    // read through GetDicValue.
-                    MoneyAvailable = dataset.Value[0]["KYJE"];
+                    // Indexing this directly throws if the row has no 可用金额 key, unlike the
+                    // fields read through GetDicValue.
+                    MoneyAvailable = dataset.Value[0]["可用金额"];
 
                     if (!string.IsNullOrEmpty(IssuePrice))
                     {

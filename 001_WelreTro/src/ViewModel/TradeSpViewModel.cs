@@ -53,7 +53,7 @@ namespace WelreTro.ViewModel
                 TradeModels.Clear();
                 dataset.Value.ForEach(dictionary =>
                     {
-                        var bussinessNo = dictionary["BUSINESSNO"];
+                        var bussinessNo = dictionary["SBUSINESSNO"];
                         lock (_locker)
                         {
                             var model = TradeModels.FirstOrDefault(model1 => model1.BusinessNo == bussinessNo);
@@ -88,12 +88,11 @@ namespace WelreTro.ViewModel
         public void OnTypeSelectIndex(int index)
         {
             if (TradeModels == null) return;
-            // With no trades the index is not saved, so the next reply still uses the previous
-            // mode.
-            if (TradeModels.Count <= 0) return;
             if (SelectedIndex == index) return;
             //save selected index
             SelectedIndex = index;
+            // With no trades the index is only saved; the next reply is shown in that mode.
+            if (TradeModels.Count <= 0) return;
             if (SelectedIndex == 0)
             {
                 OnDetail();

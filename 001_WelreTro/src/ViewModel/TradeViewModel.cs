@@ -83,7 +83,7 @@ namespace WelreTro.ViewModel
             {
                 dataset.Value.ForEach(dictionary =>
                     {
-                        var bussinessNo = dictionary["BUSINESSNO"];
+                        var bussinessNo = dictionary["BusinessNo"];
 
                         // The lookup and the queued add share one lock because the add runs later
                         // on the UI thread.

@@ -53,7 +53,7 @@ namespace WelreTro.View.Order
             refresh_Click(null, null);
             // Remembers the fund account this panel was built for; the refresh handler below
             // compares against it.
-            FundAccount = CoreCache.Instance().CurrentUserInfo["资金账号"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
             // Registered with the order view model as token, so only dialogs sent with that token
             // reach this handler.
             Messenger.Default.Register<GalaSoft.MvvmLight.Messaging.DialogMessage>(this, listViewOrder.DataContext  as ViewModel.OrderViewModel, msg =>
@@ -61,12 +61,11 @@ namespace WelreTro.View.Order
                     DispatcherHelper.CheckBeginInvokeOnUI(() =>
                     {
                         Window thewindow = Window.GetWindow(this);
-                        // Inside a FloatOrder the dialog is owned by that window, but its result
-                        // is not passed to ProcessCallback. Elsewhere the dialog has no owner and
-                        // the result is passed to the callback.
+                        // Inside a FloatOrder the dialog is owned by that window; elsewhere it has
+                        // no owner. Either way the result is passed to the callback.
                         if (thewindow is View.Order.FloatOrder)
                         {
-                            FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, thewindow);
+                            msg.ProcessCallback(FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, thewindow));
                         }
                         else
                             msg.ProcessCallback(FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, null));
@@ -81,7 +80,7 @@ namespace WelreTro.View.Order
                     Window thewindow = Window.GetWindow(this);
                     if (thewindow is View.Order.FloatOrder)
                     {
-                        FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, thewindow);
+                        msg.ProcessCallback(FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, thewindow));
                     }
                     else
                         msg.ProcessCallback(FXMessageManager.Instance().Show(msg.Content, msg.Caption, msg.Button, msg.Icon, MsgDirection.None, null));
@@ -95,7 +94,7 @@ namespace WelreTro.View.Order
                         {
                             DispatcherHelper.CheckBeginInvokeOnUI(() =>
                                 {
-                                    if (FundAccount == CoreCache.Instance().CurrentUserInfo["资金账号"])
+                                    if (FundAccount == CoreCache.Instance().CurrentUserInfo["CLIENT_ID"])
                                         refresh_Click(null, null);
                                 });
                         }

@@ -65,7 +65,7 @@ namespace WelreTro.View.OrderSp
             refresh_Click(null,null);
 
             //设置客户资金账户
-            FundAccount = CoreCache.Instance().CurrentUserInfo["FundAccount"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
 
             //订阅MVVM弹出框消息
             Messenger.Default.Register<DialogMessage>(this, listViewOrder.DataContext as OrderSpViewModel, dlgmsg =>
@@ -132,7 +132,7 @@ namespace WelreTro.View.OrderSp
                         // differs from the one captured in the constructor. The check runs on the
                         // UI thread, as does the refresh, so it reads the account at the moment
                         // the refresh would happen.
-                        if (FundAccount != CoreCache.Instance().CurrentUserInfo["FundAccount"]) return;
+                        if (FundAccount != CoreCache.Instance().CurrentUserInfo["CLIENT_ID"]) return;
                         refresh_Click(null, null);
                     });
                 }

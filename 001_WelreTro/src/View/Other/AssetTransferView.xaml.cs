@@ -191,14 +191,14 @@ namespace WelreTro.View.Other
             {
                 ViewModel.TransferMoney = "";
                 CanUseMoneyText.Text = ViewModel.CanUseMoneyShare;
-                AccountInText.Text = "证金账户";
+                AccountInText.Text = "贸金账户";
 
             }
             else if (AccountTypeComboBox.SelectedIndex == 1)
             {
                 ViewModel.TransferMoney = "";
                 CanUseMoneyText.Text = ViewModel.CanUseMoneySp;
-                AccountInText.Text = "贸金账户";
+                AccountInText.Text = "证金账户";
             }
 
             if (IsVisible)

@@ -83,7 +83,7 @@ namespace WelreTro.View.Query
                         var hisTradeModel = new HisTradeModel
                         {
                             Index = (index++).ToString(CultureInfo.InvariantCulture),
-                            StockCode = dict["serial_no"],
+                            StockCode = dict["stock_code"],
                             StockName = dict["stock_name"],
                             EntrustBs = ResolveEntrustBs(dict["entrust_bs"]),
                             BusinessAmount = dict["business_amount"],
@@ -153,7 +153,7 @@ namespace WelreTro.View.Query
                                          StockCode = m.Key.StockCode,
                                          StockName = m.Key.StockName,
                                          EntrustBs = m.Key.EntrustBs,
-                                         BusinessAmount = m.Sum(model => Double.Parse(model.BusinessAmount)).ToString("yyyyMMdd"),
+                                         BusinessAmount = m.Sum(model => Double.Parse(model.BusinessAmount)).ToString("F"),
                                          BusinessBalance = m.Sum(model => Double.Parse(model.BusinessBalance)).ToString("f4"),
                                          BusinessPrice = (m.Sum(model => Double.Parse(model.BusinessBalance)) / m.Sum(model => Double.Parse(model.BusinessAmount))).ToString(@"f3"),
                                          OccurBalance = m.Sum(model => Double.Parse(model.OccurBalance)).ToString("f4")
