@@ -132,9 +132,8 @@ namespace WelreTro.ViewModel
             if (PriceDecimals == "0")
             {
                 // With PriceDecimals "0", submission requires the price to be an exact multiple of
-                // PriceIncrement. This is a floating-point remainder: 10.03 % 0.01 is not exactly
-                // 0, so prices that look on the tick can still be refused.
-                if ((Price % double.Parse(PriceIncrement)) != 0)
+                // PriceIncrement. The remainder is taken in decimal, so 10.03 % 0.01 is exactly 0.
+                if (((decimal?)Price % (decimal)double.Parse(PriceIncrement)) != 0)
                 {
                     return false;
                 }

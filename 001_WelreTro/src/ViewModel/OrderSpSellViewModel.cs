@@ -114,7 +114,7 @@ namespace WelreTro.ViewModel
             // null remainder and the method returns false.
             if (PriceDecimals == "998")
             {
-                double? l = this.Price % double.Parse(this.PriceIncrement);
+                decimal? l = (decimal?)this.Price % (decimal)double.Parse(this.PriceIncrement);
                 if (l == 0 && l != null)
                 {
                     return true;
