@@ -8,11 +8,9 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using System.Windows.Input;
 using Tornenor.Base.Common;
-using Tornenor.Base.Constant;
 using Tornenor.Base.Core;
 using Tornenor.Base.Util;
 using WelreTro.Core;
-using WelreTro.View.Msg;
 using Tornenor.Quote.Core;
 using WelreTro.ViewModel.Model;
 using System.Collections.ObjectModel;
@@ -134,9 +132,8 @@ namespace WelreTro.ViewModel
             if (PriceDecimals == "0")
             {
                 // With PriceDecimals "0", submission requires the price to be an exact multiple of
-                // PriceIncrement. This is a floating-point remainder: 10.03 % 0.01 is not exactly
-                // 0, so prices that look on the tick can still be refused.
-                if ((Price % double.Parse(PriceIncrement)) != 0)
+                // PriceIncrement. The remainder is taken in decimal, so 10.03 % 0.01 is exactly 0.
+                if (((decimal?)Price % (decimal)double.Parse(PriceIncrement)) != 0)
                 {
                     return false;
                 }
@@ -374,7 +371,7 @@ namespace WelreTro.ViewModel
             }
             if (dataset.ReturnCode == 0 && dataset.Value.Count > 0)
             {
-                MoneyAvailable = dataset.Value[0]["cur_cny_cash_last"];
+                MoneyAvailable = dataset.Value[0]["可用金额"];
             }
         }
 
@@ -415,7 +412,7 @@ namespace WelreTro.ViewModel
                     string message = CoreResource.GetString("order_successful") + dataset.Value[0]["desc"];
                     dm = new DialogMessage(message, (result) => {
                         Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.RefreshCurQuerySp, null));
-                        Messenger.Default.Send(new NotificationMessage("clear_escaped_button"),UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(NotifyType.ED_LINK_MI),UniqueId);
                     });
                     dm.Caption = CoreResource.GetString("order_successfully");
                     dm.Button = MessageBoxButton.OK;
@@ -426,7 +423,7 @@ namespace WelreTro.ViewModel
                     string message = dataset.Value[0]["desc"];
                     dm = new DialogMessage(message, (result) =>
                     {
-                        Messenger.Default.Send(new NotificationMessage("set_escaped_button"), UniqueId);
+                        Messenger.Default.Send(new NotificationMessage(NotifyType.LINK_MI_BACK), UniqueId);
                     });
                     dm.Caption = CoreResource.GetString("order_failed");
                     dm.Button = MessageBoxButton.OK;
@@ -440,7 +437,7 @@ namespace WelreTro.ViewModel
             {
                 string message = dataset.ErrorInfo;
                 dm = new DialogMessage(message, (result) => {
-                    Messenger.Default.Send(new NotificationMessage("set_escaped_button"), UniqueId);
+                    Messenger.Default.Send(new NotificationMessage(NotifyType.LINK_MI_BACK), UniqueId);
                 });
                 dm.Caption = CoreResource.GetString("order_failed");
                 dm.Button = MessageBoxButton.OK;
