@@ -608,7 +608,7 @@ namespace Tornenor.Quote.View.Candle
         {
             if (DataList == null || DataList.ItemCount == 0 || index < 0 || index >= DataList.ItemCount)
             {
-                return new Point(0, 0);
+                return new Point(-1, -1);
             }
             var ind = index - DrawItemStartIndex;
             var point = new Point
@@ -892,7 +892,7 @@ namespace Tornenor.Quote.View.Candle
 
             // The event is marked handled and the chart repainted only when the tool has changed
             // state, so normal clicks still reach other handlers.
-            if (DrawingToolEngine.GetInstance().StateType != EStateType.ENone)
+            if (DrawingToolEngine.GetInstance().StateType != EStateType.ENoWork)
             {
                 InvalidateVisual();
                 e.Handled = true;

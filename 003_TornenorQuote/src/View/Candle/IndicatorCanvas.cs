@@ -317,11 +317,11 @@ namespace Tornenor.Quote.View.Candle
                         if (series != null)
                         {
                             IndicatorInfoBox.Add(param.Identify, param.DrawingColor);
-                            // IsolatedVLines outputs are drawn as zero-based vertical lines. Every
+                            // ZeroVLines outputs are drawn as zero-based vertical lines. Every
                             // other shape is drawn as a line.
                             switch (param.Sharp)
                             {
-                                case IndicatorSharp.IsolatedVLines:
+                                case IndicatorSharp.ZeroVLines:
                                     AddDrawingObj(param.Identify, series.Data, param.DrawingColor, 1, DrawingObjectType.ZeroVLines);
                                     break;
                                 default:

@@ -647,12 +647,12 @@ namespace Tornenor.Quote.View.Candle
             CurrentItemIndex = index;
         }
         /// <summary>
-        /// Returns (0,0) for an empty or out-of-range index. The y value is the bar's close.
+        /// Returns (-1,-1) for an empty or out-of-range index. The y value is the bar's close.
         /// </summary>
         private Point GetPositonFromIndex(int index)
         {
-            if (BarCollection == null || BarCollection.Count == 0) return new Point(0, 0);
-            if (index < 0 || index >= BarCollection.Count) return new Point(0, 0);
+            if (BarCollection == null || BarCollection.Count == 0) return new Point(-1, -1);
+            if (index < 0 || index >= BarCollection.Count) return new Point(-1, -1);
             var curIndex = index - DrawItemStartIndex;
             var pos = new Point
             {
@@ -880,7 +880,7 @@ namespace Tornenor.Quote.View.Candle
             DrawingToolEngine.GetInstance().MouseDown(pos, GetDateFromPos(pos.X), posY);
             // The event is handled, and the pane redrawn, only when the engine has entered a
             // non-default state, so ordinary clicks still reach other handlers.
-            if (DrawingToolEngine.GetInstance().StateType != EStateType.EDefult)
+            if (DrawingToolEngine.GetInstance().StateType != EStateType.ENoWork)
             {
                 InvalidateVisual();
                 e.Handled = true;

@@ -9,10 +9,8 @@ using System.Windows.Media;
 using System.Windows.Interop;
 
 using Tornenor.Base.Core;
-using Tornenor.Base.Event;
 using Tornenor.Base.Common;
 using Tornenor.Base.Util;
-using Tornenor.Base.Config;
 using Tornenor.Base.Window;
 
 using Tornenor.Quote.Core;

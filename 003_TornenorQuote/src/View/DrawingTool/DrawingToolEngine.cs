@@ -363,8 +363,9 @@ namespace Tornenor.Quote.View.DrawingTool
             else
             {
                 ToolType = type;
-                // The hand tool returns to idle, where presses select and move existing tools.
-                if (type == EDrawingToolType.EHand)
+                // The hand tool and Reset (ENone) return to idle, where presses select and move
+                // existing tools.
+                if (type == EDrawingToolType.EHand || type == EDrawingToolType.ENone)
                 {
                     StateType = EStateType.ENoWork;
                 }

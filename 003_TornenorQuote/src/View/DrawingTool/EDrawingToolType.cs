@@ -30,6 +30,7 @@ namespace Tornenor.Quote.View.DrawingTool
         ELinearB,			//B
         ELinearC,			//C
         ECycle,			//cycle
-        EFibonacci		//fibonacci
+        EFibonacci,		//fibonacci
+        EHand			//hand
     };
 }

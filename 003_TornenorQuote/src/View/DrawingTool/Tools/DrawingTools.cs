@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Globalization;
 using Tornenor.Quote.Core;
-using Tornenor.Quote.View.IndicatorDefine;
 
 namespace Tornenor.Quote.View.DrawingTool.Tools
 {
