@@ -37,7 +37,10 @@ namespace Tornenor.Quote.View.Candle
         private int _interval;
         private bool _dragging;
         private double _lastDragX;
-        private readonly PriceInfoBoxWindow _priceInfoWindow = new PriceInfoBoxWindow { ShowActivated = false };
+        /// <summary>
+        /// Made on the first cross line, so no window exists before the view is used.
+        /// </summary>
+        private PriceInfoBoxWindow _priceInfoWindow;
 
         public string CodeSuffix { get; set; }
 
@@ -79,7 +82,7 @@ namespace Tornenor.Quote.View.Candle
             };
             IsVisibleChanged += (sender, e) =>
             {
-                if (!IsVisible)
+                if (!IsVisible && _priceInfoWindow != null)
                 {
                     _priceInfoWindow.Hide();
                 }
@@ -115,7 +118,6 @@ namespace Tornenor.Quote.View.Candle
             indicatorControl.SetSecurity(security);
             slideBlock.SetSecurity(security);
             HideCross();
-            _priceInfoWindow.CurrSecurity = security;
 
             DrawingToolEngine.GetInstance().CursorObject = chartGrid;
             QuoteCacheInstance.Instance().CurSecurity = security;
@@ -340,7 +342,11 @@ namespace Tornenor.Quote.View.Candle
             candleCanvas.SetInfoBox(index);
             indicatorControl.IndicatorCanvas.SetInfoBox(index);
             volumeControl._volumeInfoBox.SetText(VolumeId, CommonUtil.FormatPrice(list.Vols[index], 0));
-            _priceInfoWindow.SetPrice(new CandlePrice(list, index, _security), index);
+            if (_priceInfoWindow != null)
+            {
+                _priceInfoWindow.CurrSecurity = _security;
+                _priceInfoWindow.SetPrice(new CandlePrice(list, index, _security), index);
+            }
         }
 
         /// <summary>
@@ -391,18 +397,19 @@ namespace Tornenor.Quote.View.Candle
             Canvas.SetTop(CrossValueText, y - 8);
             CrossValueText.Visibility = text.Length > 0 ? Visibility.Visible : Visibility.Hidden;
 
-            UpdateInfo(index);
-            if (!_priceInfoWindow.IsVisible && _security != null)
+            var window = Window.GetWindow(this);
+            if (_priceInfoWindow == null && window != null)
             {
-                var window = Window.GetWindow(this);
-                if (window != null)
-                {
-                    _priceInfoWindow.Owner = window;
-                    var pos = chartGrid.PointToScreen(new Point(0, 0));
-                    _priceInfoWindow.Left = pos.X;
-                    _priceInfoWindow.Top = pos.Y;
-                    _priceInfoWindow.Show();
-                }
+                _priceInfoWindow = new PriceInfoBoxWindow { ShowActivated = false, Owner = window };
+            }
+            UpdateInfo(index);
+            if (_priceInfoWindow != null && !_priceInfoWindow.IsVisible && _security != null)
+            {
+                // The window opens over the top-left corner of the charts.
+                var pos = chartGrid.PointToScreen(new Point(0, 0));
+                _priceInfoWindow.Left = pos.X;
+                _priceInfoWindow.Top = pos.Y;
+                _priceInfoWindow.Show();
             }
         }
 
