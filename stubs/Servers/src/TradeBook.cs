@@ -7,9 +7,9 @@
 // Function code -> Res* handler that reads it -> row fields read
 // USER_LOGIN_SINGLE_PRODUCT         CoreComm login branch, LoginViewModel.ResClientLogin -> CLIENT_ID, SALES_NAME; otherInfos ENTRUST_TOKEN
 // USER_LOGIN                        ResData (no override) -> as above
-// QUERY_TRADE_CODE_INFO             CoreComm -> STOCK_CODE, PRICE_STEP, BUY_UNIT, SELL_UNIT (one row per security)
-// QUERY_ASSET_SINGLE_PRODUCT        OrderSpBuyViewModel -> cur_cny_cash_last; SubscribeSpViewModel -> KYJE;
-//                                   AssetSpModel, AssetTransferView -> 当前余额 可用金额 股票余额 冻结金额 可取金额 市值
+// QUERY_TRADE_CODE_INFO             CoreComm -> STOCK_CODE, PRICE_STEP (thousandths), BUY_UNIT, SELL_UNIT (one row per security)
+// QUERY_ASSET_SINGLE_PRODUCT        OrderSpBuyViewModel, SubscribeSpViewModel, AssetSpModel, AssetTransferView ->
+//                                   当前余额 可用金额 股票余额 冻结金额 可取金额 市值
 // QUERY_ASSET                       AssetModel, AssetTransferView -> 当前余额 可用金额 股票余额 冻结金额 解冻金额 可取金额 上次余额 可取现金 市值
 // BUY_AVAILABLE(_SINGLE_PRODUCT)    OrderSpBuyViewModel.ResSpBuyAvailable -> max_buy_shares_num
 // SELL_AVAILABLE_SINGLE_PRODUCT     OrderSpSellViewModel.ResSpSellAvailable -> r_stock_code, r_stkavl
@@ -20,7 +20,7 @@
 //                                   OrderModel/OrderSpModel read scrambled keys only; rows carry the order's own fields (OrderKeys)
 // QUERY_TRADE                       TradeModel -> Symbol ZQMC EntrustBs BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime BusinessNo
 // QUERY_TRADE_SINGLE_PRODUCT        TradeSpModel -> Symbol SPMC EntrustBs BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime SBUSINESSNO
-// QUERY_HIS_TRADE                   QueryHisTrade -> serial_no stock_name entrust_bs business_amount business_price business_balance occur_balance business_time init_date
+// QUERY_HIS_TRADE                   QueryHisTrade -> stock_code stock_name entrust_bs business_amount business_price business_balance occur_balance business_time init_date
 // QUERY_HIS_TRADE_SINGLE_PRODUCT    QuerySpHisTrade -> StockCode StockName EntrustBs BusinessAmount BusinessPrice BusinessBalance OccurBalance BusinessTime InitDate
 // QUERY_HIS_DELIVERY                QueryHisDelivery -> business_name stock_code stock_name entrust_bs business_amount business_price business_balance
 //                                   occur_balance post_amount post_balance fare business_time occur_date
@@ -245,7 +245,7 @@ namespace Servers
             {
                 case Define.QUERY_TRADE_CODE_INFO:
                     var codes = new Table("STOCK_CODE", "PRICE_STEP", "BUY_UNIT", "SELL_UNIT");
-                    _market.Stocks.Where(s => !s.IsIndex).ToList().ForEach(s => codes.Add(s.Code, "0.01", s.Lot.ToString(), s.Lot.ToString()));
+                    _market.Stocks.Where(s => !s.IsIndex).ToList().ForEach(s => codes.Add(s.Code, "10", s.Lot.ToString(), s.Lot.ToString()));
                     return codes;
                 case Define.QUERY_ASSET_SINGLE_PRODUCT:
                     return SpAsset(a);
@@ -278,7 +278,7 @@ namespace Servers
                 case Define.QUERY_TRADE_SINGLE_PRODUCT:
                     return new Table("Symbol", "SPMC", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "EntrustProp", "BusinessTime", "SBUSINESSNO");
                 case Define.QUERY_HIS_TRADE:
-                    return new Table("serial_no", "stock_name", "entrust_bs", "business_amount", "business_price", "business_balance", "occur_balance", "business_time", "init_date");
+                    return new Table("stock_code", "stock_name", "entrust_bs", "business_amount", "business_price", "business_balance", "occur_balance", "business_time", "init_date");
                 case Define.QUERY_HIS_TRADE_SINGLE_PRODUCT:
                     return new Table("StockCode", "StockName", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "OccurBalance", "BusinessTime", "InitDate");
                 case Define.QUERY_HIS_DELIVERY:
@@ -469,8 +469,8 @@ namespace Servers
         private Table SpAsset(Account a)
         {
             string available = Money(Available(a, true));
-            return new Table("当前余额", "可用金额", "股票余额", "冻结金额", "可取金额", "市值", "cur_cny_cash_last", "KYJE")
-                .Add(Money(a.SpCash), available, Money(MarketValue(a)), Money(Frozen(a, true)), available, Money(MarketValue(a)), available, available);
+            return new Table("当前余额", "可用金额", "股票余额", "冻结金额", "可取金额", "市值")
+                .Add(Money(a.SpCash), available, Money(MarketValue(a)), Money(Frozen(a, true)), available, Money(MarketValue(a)));
         }
 
         private Table ShareAsset(Account a)
