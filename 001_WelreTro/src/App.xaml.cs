@@ -25,6 +25,7 @@ namespace WelreTro
         protected override void OnStartup(StartupEventArgs e)
         {
             Thread.CurrentThread.Name = "Main";
+            EnsureOneInstance();
             Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
 

@@ -438,6 +438,7 @@ namespace WelreTro {
 
     private void DoMessageHandler(CtrlMessage ctrlMessage) {
       switch (ctrlMessage.Type) {
+        case MessageType.FlashInput:
         case MessageType.FlashTrade: {
           // Flash orders are ignored while trading is locked.
           if (CoreCache.Instance().IsTradeLocked) return;

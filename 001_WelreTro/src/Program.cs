@@ -5,14 +5,16 @@ using Tornenor.Base.Util;
 namespace WelreTro
 {
     /// <summary>
-    /// Entry point that builds and runs the WPF application; the two handlers below only log
-    /// exceptions and must be attached to their events to take effect.
+    /// Entry point that builds and runs the WPF application; the two handlers below log the
+    /// exceptions of Windows Forms threads and of the application domain.
     /// </summary>
     internal static class Program
     {
         [STAThread]
         private static void Main()
         {
+            System.Windows.Forms.Application.ThreadException += Application_ThreadException;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             App app = new App();
             app.InitializeComponent();
             app.Run();

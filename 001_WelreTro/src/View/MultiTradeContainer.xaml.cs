@@ -58,9 +58,8 @@ namespace WelreTro.View
         public void RemoveTradeContainer(string key)
         {
             CloseFloatFlashWindow(key);
-            // The loop keeps going after a removal, and the next child shifts into index i and is
-            // skipped; with one pane per key this only matters if a key was added twice.
-            for (var i = 0; i < tradeStackPanel.Children.Count; i++)
+            // Walks backwards so a removal does not shift the children still to be visited.
+            for (var i = tradeStackPanel.Children.Count - 1; i >= 0; i--)
             {
                 var tradeContainer = tradeStackPanel.Children[i] as Control;
                 if ((tradeContainer != null) && (tradeContainer is TradeContainer) && (tradeContainer.Tag != null) &&

@@ -25,11 +25,10 @@ namespace WelreTro.View
 
         public void Dispose()
         {
-            // Only the DataContext of the border itself is disposed, and only when the icon has a
-            // DataContext set.
+            // The icon's DataContext is disposed when it has one.
             if (NotifyIcon.DataContext != null)
             {
-                var disposable = DataContext as IDisposable;
+                var disposable = NotifyIcon.DataContext as IDisposable;
                 if (disposable != null)
                     disposable.Dispose();
             }

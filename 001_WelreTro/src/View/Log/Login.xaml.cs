@@ -10,7 +10,6 @@ using Tornenor.Expression.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Tornenor.Base.Util;
-using Tornenor.Expression.Tools;
 using Tornenor.Quote.Core;
 
 namespace WelreTro.View.Log

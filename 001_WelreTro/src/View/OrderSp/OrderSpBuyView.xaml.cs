@@ -15,7 +15,6 @@ using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Expression;
 using Tornenor.Expression.Controls;
-using Tornenor.Quote.Client.Util;
 
 namespace WelreTro.View.OrderSp
 {

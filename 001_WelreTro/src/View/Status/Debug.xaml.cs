@@ -15,6 +15,7 @@ namespace WelreTro.View.Status
         public Debug()
         {
             InitializeComponent();
+            LangButton.Content = Settings.Default.Language;
         }
 
         /// <summary>
@@ -30,13 +31,14 @@ namespace WelreTro.View.Status
 
         private void SetLanguage_OnClick(object sender, RoutedEventArgs e)
         {
-            // Toggles by the button's current content: only the exact text "zh-CN" switches to
-            // "en-US"; any other content, including the default "Language", saves "zh-CN".
+            // The button shows the saved language: "zh-CN" switches to "en-US", anything else to
+            // "zh-CN".
             Settings.Default.Language = ((string)LangButton.Content) == "zh-CN" ? "en-US" : "zh-CN";
+            LangButton.Content = Settings.Default.Language;
             // Persists to user settings so the choice applies on the next start; the running
             // window is not re-localized.
             Settings.Default.Save();
-            FXMessageManager.Instance().Show("Language", "Language was changed。 Please soon restart.",
+            FXMessageManager.Instance().Show("Language was changed。 Please soon restart.", "Language",
                                              MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
     }

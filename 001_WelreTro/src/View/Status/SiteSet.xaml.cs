@@ -33,9 +33,9 @@ namespace WelreTro.View.Status
             {
                 return;
             }
-            // The row type is read by reflection, so rows must expose a bool IsCurrent property or
+            // The row type is read by reflection, so rows must expose a bool IsConnected property or
             // this throws.
-            var val = (bool) temp.GetType().GetProperty("IsCurrent").GetValue(temp, null);
+            var val = (bool) temp.GetType().GetProperty("IsConnected").GetValue(temp, null);
             if (val)
             {
                 ((MenuItem)menu.Items[0]).IsEnabled = false;
