@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WelreTro.Model;
 using WelreTro.Common;
 using WelreTro.Core;
 using GalaSoft.MvvmLight.Messaging;

@@ -16,15 +16,11 @@ using Tornenor.Base;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Base.Util;
-using Tornenor.Component.PopupBox;
-using Tornenor.Config;
 using Tornenor.Expression;
 using Tornenor.Expression.Controls;
 using WelreTro.Common;
 using WelreTro.Core;
-using WelreTro.Skin;
 using WelreTro.ViewModel;
-using WelreTro.ViewModel.BaseQuote;
 using WelreTro.ViewModel.Model;
 using WelreTro.View.OrderSp;
 using TornenorControl;
@@ -195,14 +191,14 @@ namespace WelreTro.View.Other
             {
                 ViewModel.TransferMoney = "";
                 CanUseMoneyText.Text = ViewModel.CanUseMoneyShare;
-                AccountInText.Text = "证金账户";
+                AccountInText.Text = "贸金账户";
 
             }
             else if (AccountTypeComboBox.SelectedIndex == 1)
             {
                 ViewModel.TransferMoney = "";
                 CanUseMoneyText.Text = ViewModel.CanUseMoneySp;
-                AccountInText.Text = "贸金账户";
+                AccountInText.Text = "证金账户";
             }
 
             if (IsVisible)
