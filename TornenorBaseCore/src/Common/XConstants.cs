@@ -6,7 +6,7 @@ namespace Tornenor.Base.Common
     public class XConstants
     {
         public const string AccountType = "AccountType";
-        public const string FundAcc = "FundAcc";
-        public const string Uid = "Uid";
+        public const string FundAcc = "CLIENT_ID";
+        public const string Uid = "Account";
     }
 }
