@@ -22,13 +22,13 @@ namespace WelreTro.View.OrderSp
         public FlashOrderSp()
         {
             InitializeComponent();
-            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo[TransferTradeField.THIRD_SYSTEM_ID];
         }
 
         public FlashOrderSp(FlashTradeField? field)
         {
             InitializeComponent();
-            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo[TransferTradeField.THIRD_SYSTEM_ID];
             // A null field opens an empty order window.
             if (field != null)
             {

@@ -23,13 +23,13 @@ namespace WelreTro.View.OrderSp
         public FloatOrderSp()
         {
             InitializeComponent();
-            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo[TransferTradeField.THIRD_SYSTEM_ID];
         }
 
         public FloatOrderSp(FlashTradeField? field)
         {
             InitializeComponent();
-            FundAccount = CoreCache.Instance().CurrentUserInfo["CLIENT_ID"];
+            FundAccount = CoreCache.Instance().CurrentUserInfo[TransferTradeField.THIRD_SYSTEM_ID];
             if (field != null)
             {
                 // Fills in the order view straight away when opened from a quick trade.

@@ -174,7 +174,7 @@ namespace WelreTro.View.Other
             var model = ViewModel.GetModel(listViewIndex-1); 
             // Only new applications can be edited, and only delivered (approved) ones can be
             // cancelled; other statuses do nothing.
-            if (string.IsNullOrEmpty(model.Status))//新建状态修改
+            if (model.Status == Tornenor.Base.Core.CustOrderStatusType.sNew)//新建状态修改
             {
                 // Only the stock and product codes are copied back; the address and contact fields
                 // keep whatever was typed last.
@@ -189,7 +189,7 @@ namespace WelreTro.View.Other
                     ButtonOpenPanel_OnClick(null, null);
                 }
             }
-            else if (model.Status == "D")//配送已审核
+            else if (model.Status == Tornenor.Base.Core.CustOrderStatusType.sDelivered)//配送已审核
             {
                 this.ViewModel.SendRequestCancelDeliveryApply(model);//撤销配送
             }
