@@ -203,7 +203,7 @@ namespace Tornenor.Quote.View
             string key = symbolInput.Text;
             var securitylist = new List<Security>();
             var securitylisttemp = new List<Security>();
-            // Matching is ordinal and case-sensitive. A code or pinyin that starts with the key
+            // Matching is ordinal; pinyin ignores case. A code or pinyin that starts with the key
             // goes into the first group; one that only contains it further in goes into the
             // second. The final order is shortcuts, then prefix matches, then other matches. For
             // example, key "60" lists shortcut 60, then codes starting with "60", then codes like
@@ -211,7 +211,7 @@ namespace Tornenor.Quote.View
             foreach (var security in QuoteCacheInstance.Instance().AllSecurities.Values)
             {
                 int codeIndex = security.Code.IndexOf(key, StringComparison.Ordinal);
-                int pinyinIndex = security.StockPinyin.IndexOf(key, StringComparison.Ordinal);
+                int pinyinIndex = security.StockPinyin.IndexOf(key, StringComparison.OrdinalIgnoreCase);
                 if (codeIndex == 0 || pinyinIndex == 0)
                 {
                     securitylist.Add(security);
