@@ -559,7 +559,7 @@ namespace Tornenor.Quote.Core
             var stock = answer.RealTime as HSStockRealTimeData;
             Security sec = QuoteCacheInstance.Instance().GetSecurity(code.Code);
             List<PriceVolItem> items = answer.PriceVolItems;
-            return CreateTrendList(code.CodeType, items.Count, i => items[i].NewPrice, i => items[i].Total, null,
+            return CreateTrendList(code, items.Count, i => items[i].NewPrice, i => items[i].Total, null,
                 stock != null && stock.Hand > 0 ? (int)stock.Hand : DefaultHand, sec != null ? sec.PrevClose : 0);
         }
 
@@ -575,7 +575,7 @@ namespace Tornenor.Quote.Core
             }
             var stock = answer.HisTrend.HisTrendHead.RealData as HSStockRealTimeData;
             List<StockCompHistoryData> items = answer.HisTrend.Data;
-            return CreateTrendList(code.CodeType, items.Count, i => items[i].NewPrice, i => items[i].Total, i => items[i].AvgPrice,
+            return CreateTrendList(code, items.Count, i => items[i].NewPrice, i => items[i].Total, i => items[i].AvgPrice,
                 stock != null && stock.Hand > 0 ? (int)stock.Hand : DefaultHand, prevClose);
         }
 
@@ -583,11 +583,11 @@ namespace Tornenor.Quote.Core
         /// 第 i 分钟的价格和累计成交量(股)换成分时序列; 价格为 0 的分钟沿用上一分钟(首分钟为昨收).
         /// 没有给出均价时按累计成交额 / 累计成交量计算.
         /// </summary>
-        private TrendList CreateTrendList(ushort codeType, int count, Func<int, uint> price, Func<int, uint> total,
+        private TrendList CreateTrendList(CodeInfo code, int count, Func<int, uint> price, Func<int, uint> total,
             Func<int, double> average, int hand, double prevClose)
         {
-            double unit = GetPriceUnit(codeType);
-            var list = new TrendList(count);
+            double unit = GetPriceUnit(code.CodeType);
+            var list = new TrendList(count) { Code = code.Code };
             double lastPrice = prevClose;
             double lastTotal = 0;
             double amount = 0;
@@ -601,7 +601,7 @@ namespace Tornenor.Quote.Core
                 double vol = total(i) - lastTotal;
                 lastTotal = total(i);
                 amount += vol * lastPrice;
-                list.Times[i] = ClockOf(codeType, i);
+                list.Times[i] = ClockOf(code.CodeType, i);
                 list.Prices[i] = lastPrice;
                 list.Vols[i] = vol / hand;
                 list.Amounts[i] = vol * lastPrice;

@@ -20,6 +20,11 @@ namespace Tornenor.Base.Common
         public int ItemCount { get; private set; }
 
         /// <summary>
+        /// 证券代码, 取自应答的 DataHead.PrivateKey
+        /// </summary>
+        public string Code { get; set; }
+
+        /// <summary>
         /// 时间 HHmm
         /// </summary>
         public int[] Times { get; private set; }

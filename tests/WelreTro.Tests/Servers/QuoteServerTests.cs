@@ -81,6 +81,17 @@ namespace WelreTro.Tests.Servers
         }
 
         [Fact]
+        public void HistoryTrendAnswersTheRequestedCode()
+        {
+            var session = _fixture.Open(ServerName.Quote);
+            var code = new CodeInfo("600002", MarketType.Sh);
+
+            var his = StandInFixture.Request<AnsHisTrend>(session, () => QuoteManager.GetHisTrend(code, 1), a => true);
+
+            Assert.Equal(code, his.DataHead.PrivateKey);
+        }
+
+        [Fact]
         public void SubscribedCodesArePushed()
         {
             var session = _fixture.Open(ServerName.Quote);

@@ -183,10 +183,14 @@ namespace Tornenor.Quote.View.Trend
         }
 
         /// <summary>
-        /// 分时数据到达
+        /// 分时数据到达; 只取本品种的分时
         /// </summary>
         public void GotPriceList(TrendList list)
         {
+            if (CurrSecurity == null || list.Code != CurrSecurity.Code)
+            {
+                return;
+            }
             SetList(list);
             CurrentItemIndex = list == null ? -1 : list.ItemCount - 1;
             CalcRegion();
