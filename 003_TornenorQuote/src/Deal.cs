@@ -16,8 +16,6 @@ namespace Tornenor.Quote
     /// </summary>
     public class Deal
     {
-        private const int DefaultHand = 100;
-
         private readonly int _decimals;
 
         /// <summary>
@@ -38,14 +36,13 @@ namespace Tornenor.Quote
         }
 
         /// <summary>
-        /// 分笔成交, Time 为 HHmmss, Total 为累计成交量(股)
+        /// 分笔成交, Time 为 HHmmss, Total 为累计手数
         /// </summary>
         public Deal(SimpleTick tick, Deal pre, double prevClose, Security security)
         {
-            int hand = security.CurrentTick != null && security.CurrentTick.Hand > 0 ? security.CurrentTick.Hand : DefaultHand;
             Price = tick.Price;
             PreClose = prevClose;
-            TotalVolume = tick.Total / hand;
+            TotalVolume = tick.Total;
             TotalNum = tick.TotalNum;
             Volume = pre == null ? TotalVolume : TotalVolume - pre.TotalVolume;
             Transaction = pre == null ? TotalNum : TotalNum - pre.TotalNum;

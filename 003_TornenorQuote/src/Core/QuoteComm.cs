@@ -657,12 +657,14 @@ namespace Tornenor.Quote.Core
                 return null;
             }
             double unit = GetPriceUnit(code.CodeType);
+            Security sec = QuoteCacheInstance.Instance().GetSecurity(code.Code);
+            int hand = sec != null && sec.CurrentTick != null && sec.CurrentTick.Hand > 0 ? sec.CurrentTick.Hand : DefaultHand;
             return answer.Ticks.Select(t => new SimpleTick
             {
                 Code = code.Code,
                 Time = t.Time,
                 Price = t.Price / unit,
-                Total = t.Total,
+                Total = t.Total / hand,
                 TotalNum = t.TotalNum
             }).ToList();
         }

@@ -15,7 +15,7 @@ namespace Tornenor.Base.Common
         public double Price { get; set; }
 
         /// <summary>
-        /// 累计成交量(股)
+        /// 累计成交量(手)
         /// </summary>
         public long Total { get; set; }
 
