@@ -340,7 +340,7 @@ namespace Tornenor.Quote.Core
             {
                 end = barCollection.Count - 1;
             }
-            return MathUtil.GetHighest(barCollection.HighDouble(), start, end, barCollection.Count);
+            return MathUtil.GetHighest(barCollection.HighDouble(), start, end + 1, barCollection.Count);
         }
 
         public static double GetLowOfLow(this IBarCollection barCollection, int start, int end)
@@ -350,7 +350,7 @@ namespace Tornenor.Quote.Core
             {
                 end = barCollection.Count - 1;
             }
-            return MathUtil.GetLowest(barCollection.LowDouble(), start, end, barCollection.Count);
+            return MathUtil.GetLowest(barCollection.LowDouble(), start, end + 1, barCollection.Count);
         }
     }
 }

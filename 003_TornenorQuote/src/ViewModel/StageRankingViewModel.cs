@@ -344,11 +344,11 @@ namespace Tornenor.Quote.ViewModel
                 model.ClosePrice = CommonUtil.FormatPrice(endClosePrice, CodeList[i]);
                 model.ClosePriceColor = QuoteUtil.GetPriceColor(endClosePrice, CodeList[i].PrevClose);
 
-                double highPrice = candleList.GetHighestPrice(startIndex, endIndex);
+                double highPrice = candleList.GetHighestPrice(startIndex, endIndex + 1);
                 model.HighPrice = CommonUtil.FormatPrice(highPrice, CodeList[i]);
                 model.HighPriceColor = QuoteUtil.GetPriceColor(highPrice, CodeList[i].PrevClose);
 
-                double lowPrice = candleList.GetLowestPrice(startIndex, endIndex);
+                double lowPrice = candleList.GetLowestPrice(startIndex, endIndex + 1);
                 model.LowPrice = CommonUtil.FormatPrice(lowPrice, CodeList[i]);
                 model.LowPriceColor = QuoteUtil.GetPriceColor(lowPrice, CodeList[i].PrevClose);
 

@@ -40,7 +40,7 @@ namespace Tornenor.Base.Common
         public double[] Amounts { get; private set; }
 
         /// <summary>
-        /// start 到 end(含)之间的最高价; 调用方也会传入 start + 个数, 故 end 截到最后一根.
+        /// 下标 start 到 end(不含)之间的最高价, 调用方传入 start + 个数; end 截到根数.
         /// 区间为空时返回 0.
         /// </summary>
         public double GetHighestPrice(int start, int end)
@@ -64,16 +64,16 @@ namespace Tornenor.Base.Common
             {
                 start = 0;
             }
-            if (end > ItemCount - 1)
+            if (end > ItemCount)
             {
-                end = ItemCount - 1;
+                end = ItemCount;
             }
-            if (start > end)
+            if (start >= end)
             {
                 return 0;
             }
             var result = values[start];
-            for (int i = start + 1; i <= end; i++)
+            for (int i = start + 1; i < end; i++)
             {
                 result = highest ? Math.Max(result, values[i]) : Math.Min(result, values[i]);
             }

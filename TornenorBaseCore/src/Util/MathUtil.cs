@@ -10,15 +10,15 @@ namespace Tornenor.Base.Util
     public static class MathUtil
     {
         /// <summary>
-        /// The highest value of vals[start..end], NaN skipped. end is clamped to count - 1 and to
-        /// the array, so both an inclusive end and start + number of items can be passed.
-        /// double.MinValue when the range holds no value.
+        /// The highest value of vals[start..end), NaN skipped; callers pass start + number of items
+        /// as end, which is clamped to count and to the array. double.MinValue when the range
+        /// holds no value.
         /// </summary>
         public static double GetHighest(double[] vals, int start, int end, int count)
         {
             double highest = double.MinValue;
-            int last = Math.Min(end, Math.Min(count, vals.Length) - 1);
-            for (int i = Math.Max(start, 0); i <= last; i++)
+            int last = Math.Min(end, Math.Min(count, vals.Length));
+            for (int i = Math.Max(start, 0); i < last; i++)
             {
                 if (!double.IsNaN(vals[i]) && vals[i] > highest)
                 {
@@ -30,14 +30,14 @@ namespace Tornenor.Base.Util
         }
 
         /// <summary>
-        /// The lowest value of vals[start..end], as GetHighest; double.MaxValue when the range
+        /// The lowest value of vals[start..end), as GetHighest; double.MaxValue when the range
         /// holds no value.
         /// </summary>
         public static double GetLowest(double[] vals, int start, int end, int count)
         {
             double lowest = double.MaxValue;
-            int last = Math.Min(end, Math.Min(count, vals.Length) - 1);
-            for (int i = Math.Max(start, 0); i <= last; i++)
+            int last = Math.Min(end, Math.Min(count, vals.Length));
+            for (int i = Math.Max(start, 0); i < last; i++)
             {
                 if (!double.IsNaN(vals[i]) && vals[i] < lowest)
                 {
@@ -78,8 +78,8 @@ namespace Tornenor.Base.Util
             double prevD = 50;
             for (int i = n - 1; i < close.Length; i++)
             {
-                double hh = GetHighest(high, i - n + 1, i, close.Length);
-                double ll = GetLowest(low, i - n + 1, i, close.Length);
+                double hh = GetHighest(high, i - n + 1, i + 1, close.Length);
+                double ll = GetLowest(low, i - n + 1, i + 1, close.Length);
                 double rsv = hh == ll ? 50 : (close[i] - ll) / (hh - ll) * 100;
                 prevK = (rsv + (m1 - 1) * prevK) / m1;
                 prevD = (prevK + (m2 - 1) * prevD) / m2;
@@ -181,8 +181,8 @@ namespace Tornenor.Base.Util
             var wr = NaNArray(close.Length);
             for (int i = n - 1; i < close.Length; i++)
             {
-                double hh = GetHighest(high, i - n + 1, i, close.Length);
-                double ll = GetLowest(low, i - n + 1, i, close.Length);
+                double hh = GetHighest(high, i - n + 1, i + 1, close.Length);
+                double ll = GetLowest(low, i - n + 1, i + 1, close.Length);
                 wr[i] = hh == ll ? 50 : (hh - close[i]) / (hh - ll) * 100;
             }
 

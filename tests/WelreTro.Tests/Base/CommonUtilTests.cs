@@ -63,14 +63,15 @@ namespace WelreTro.Tests.Base
         }
 
         [Theory]
-        [InlineData(1, 3, 9.0, 1.0)]
+        [InlineData(0, 2, 7.0, 1.0)]
         [InlineData(2, 10, 9.0, 2.0)]
-        [InlineData(3, 3, 4.0, 4.0)]
-        public void CandleExtremesClampTheEnd(int start, int end, double highest, double lowest)
+        [InlineData(3, 3, 0.0, 0.0)]
+        public void CandleExtremesEndBeforeStartPlusCount(int start, int end, double highest, double lowest)
         {
             var list = new CandleList(4);
             new[] { 5.0, 7.0, 9.0, 4.0 }.CopyTo(list.Highs, 0);
             new[] { 3.0, 1.0, 2.0, 4.0 }.CopyTo(list.Lows, 0);
+            // end is start + count: (0, 2) takes bars 0 and 1, (3, 3) none
 
             Assert.Equal(highest, list.GetHighestPrice(start, end));
             Assert.Equal(lowest, list.GetLowestPrice(start, end));

@@ -41,15 +41,15 @@ namespace WelreTro.Tests.Indicator
         }
 
         [Fact]
-        public void HighestAndLowestSkipNaNAndClampTheEnd()
+        public void HighestAndLowestSkipNaNAndEndBeforeStartPlusCount()
         {
             double[] vals = { 1, double.NaN, 7, 3, 9 };
 
-            // inclusive end 4, but only 4 items count
-            Assert.Equal(7, MathUtil.GetHighest(vals, 1, 4, 4));
-            Assert.Equal(3, MathUtil.GetLowest(vals, 1, 4, 4));
-            // start + number of items past the end
-            Assert.Equal(9, MathUtil.GetHighest(vals, 2, 12, 5));
+            // start 1 + 3 items: indexes 1..3, the 9 at index 4 lies past the end
+            Assert.Equal(7, MathUtil.GetHighest(vals, 1, 4, 5));
+            Assert.Equal(3, MathUtil.GetLowest(vals, 1, 4, 5));
+            // end past the data is clamped to count: only 4 items count
+            Assert.Equal(7, MathUtil.GetHighest(vals, 2, 12, 4));
             Assert.Equal(double.MinValue, MathUtil.GetHighest(vals, 1, 1, 5));
         }
     }

@@ -833,7 +833,7 @@ namespace Tornenor.Quote.View.Candle
             // Each price extreme is found first, then the range is scanned for the first bar that
             // matches it exactly. That bar's date is reported, so ties resolve to the earliest
             // bar.
-            highPrice = DataList.GetHighestPrice(numstart, numend);
+            highPrice = DataList.GetHighestPrice(numstart, numend + 1);
             for (int i = numstart; i <= numend; i++)
             {
                 if (DataList.Highs[i] == highPrice)
@@ -843,7 +843,7 @@ namespace Tornenor.Quote.View.Candle
                 }
             }
 
-            lowPrice = DataList.GetLowestPrice(numstart, numend);
+            lowPrice = DataList.GetLowestPrice(numstart, numend + 1);
             for (int i = numstart; i <= numend; i++)
             {
                 if (DataList.Lows[i] == lowPrice)

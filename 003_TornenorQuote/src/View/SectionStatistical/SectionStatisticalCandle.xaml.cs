@@ -128,10 +128,10 @@ namespace Tornenor.Quote.View.SectionStatistical
             double endPrice = ViewModel.DataList.Closes[indexEnd];
             ClosePriceText.Text = CommonUtil.FormatPrice(ViewModel.DataList.Closes[indexEnd], GetSecurity());
 
-            double maxPrice = ViewModel.DataList.GetHighestPrice(indexStart, indexEnd);
+            double maxPrice = ViewModel.DataList.GetHighestPrice(indexStart, indexEnd + 1);
             MaxPriceText.Text = CommonUtil.FormatPrice(maxPrice, GetSecurity());
 
-            double minPrice = ViewModel.DataList.GetLowestPrice(indexStart, indexEnd);
+            double minPrice = ViewModel.DataList.GetLowestPrice(indexStart, indexEnd + 1);
             MinPriceText.Text = CommonUtil.FormatPrice(minPrice, GetSecurity());
 
             // Change is measured from the span's first open to its last close.
