@@ -25,6 +25,7 @@ namespace Servers
             BasePrice = (double)item["Price"];
             Volume = (long)item["Volume"];
             Lot = (int?)item["Lot"] ?? 100;
+            Step = (decimal?)item["Step"] ?? 0.01m;
             Product = (string)item["Product"] ?? Code;
             Issue = item["Issue"] as JObject;
             CodeType = codeType;
@@ -48,6 +49,11 @@ namespace Servers
         public long Volume { get; private set; }
 
         public int Lot { get; private set; }
+
+        /// <summary>
+        /// Smallest price change, in yuan.
+        /// </summary>
+        public decimal Step { get; private set; }
 
         public string Product { get; private set; }
 

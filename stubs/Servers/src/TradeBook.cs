@@ -1,13 +1,15 @@
 // Stand-in for the broker's trade server (system 100) and common server (system 101): it answers
 // every function code the client sends with the row fields the client's handler for it reads,
 // taken from the request and from what the account's own earlier requests left in the stand-in.
-// It matches nothing: orders stay entrusted until cancelled, so trade and settlement queries
-// answer with their columns and no rows.
+// A limit buy at or above the security's current price, a limit sell at or below it, and every
+// market order (ENTRUST_PROP other than "0") trade whole at once at the current price; other
+// orders stay entrusted until cancelled. A subscription is drawn at once: one number per issue
+// lot, numbered on from 10000001 per security, and the numbers ending in 1 win.
 //
 // Function code -> Res* handler that reads it -> row fields read
 // USER_LOGIN_SINGLE_PRODUCT         CoreComm login branch, LoginViewModel.ResClientLogin -> CLIENT_ID, SALES_NAME; otherInfos ENTRUST_TOKEN
 // USER_LOGIN                        ResData (no override) -> as above
-// QUERY_TRADE_CODE_INFO             CoreComm -> STOCK_CODE, PRICE_STEP (thousandths), BUY_UNIT, SELL_UNIT (one row per security)
+// QUERY_TRADE_CODE_INFO             CoreComm -> STOCK_CODE, PRICE_STEP (thousandths), BUY_UNIT, SELL_UNIT (each security's Step and Lot)
 // QUERY_ASSET_SINGLE_PRODUCT        OrderSpBuyViewModel, SubscribeSpViewModel, AssetSpModel, AssetTransferView ->
 //                                   当前余额 可用金额 股票余额 冻结金额 可取金额 市值
 // QUERY_ASSET                       AssetModel, AssetTransferView -> 当前余额 可用金额 股票余额 冻结金额 解冻金额 可取金额 上次余额 可取现金 市值
@@ -18,21 +20,28 @@
 // ORDER_WITHDRAW_SINGLE_PRODUCT, ORDER_ACTION   OrderSpViewModel, OrderViewModel -> ReturnCode, ErrorInfo
 // QUERY_ORDER(_SINGLE_PRODUCT), QUERY_CANCEL_ORDER(_SINGLE_PRODUCT), QUERY_HIS_ENTRUST_SINGLE_PRODUCT
 //                                   OrderModel/OrderSpModel read scrambled keys only; rows carry the order's own fields (OrderKeys)
-// QUERY_TRADE                       TradeModel -> Symbol ZQMC EntrustBs BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime BusinessNo
-// QUERY_TRADE_SINGLE_PRODUCT        TradeSpModel -> Symbol SPMC EntrustBs BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime SBUSINESSNO
-// QUERY_HIS_TRADE                   QueryHisTrade -> stock_code stock_name entrust_bs business_amount business_price business_balance occur_balance business_time init_date
-// QUERY_HIS_TRADE_SINGLE_PRODUCT    QuerySpHisTrade -> StockCode StockName EntrustBs BusinessAmount BusinessPrice BusinessBalance OccurBalance BusinessTime InitDate
-// QUERY_HIS_DELIVERY                QueryHisDelivery -> business_name stock_code stock_name entrust_bs business_amount business_price business_balance
-//                                   occur_balance post_amount post_balance fare business_time occur_date
-// QUERY_HIS_DELIVERY_SINGLE_PRODUCT QuerySpHisDelivery -> businessflag stockcode stockname entrustbs businessamount businessprice businessbalance
+// QUERY_TRADE                       TradeModel -> Symbol ZQMC EntrustBs ("1" buy, "2" sell) BusinessAmount BusinessPrice BusinessBalance EntrustProp
+//                                   BusinessTime BusinessNo
+// QUERY_TRADE_SINGLE_PRODUCT        TradeSpModel -> Symbol SPMC EntrustBs ("1", "2") BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime SBUSINESSNO
+// QUERY_HIS_TRADE                   QueryHisTrade -> stock_code stock_name entrust_bs ("1", "2") business_amount business_price business_balance occur_balance
+//                                   business_time init_date
+// QUERY_HIS_TRADE_SINGLE_PRODUCT    QuerySpHisTrade -> StockCode StockName EntrustBs (CoreConstant.EntrustBsBuy/Sell) BusinessAmount BusinessPrice
+//                                   BusinessBalance OccurBalance BusinessTime InitDate
+// QUERY_HIS_DELIVERY                QueryHisDelivery -> business_name stock_code stock_name entrust_bs ("2" buy, "1" sell) business_amount business_price
+//                                   business_balance occur_balance post_amount post_balance fare business_time occur_date
+// QUERY_HIS_DELIVERY_SINGLE_PRODUCT QuerySpHisDelivery -> businessflag stockcode stockname entrustbs ("1", "2") businessamount businessprice businessbalance
 //                                   occurbalance postamount postbalance fare2 businesstime initdate
-// QUERY_HIS_MATCHINFO, QUERY_HIS_LUCKYINFO   QueryHisMatchinfo, QueryHisLuckyinfo -> the Field.CNAME_* columns
+// QUERY_HIS_MATCHINFO               QueryHisMatchinfo -> CNAME_OCCURDATE CNAME_BUSINESSNAME CNAME_POSTBALANCE (first number) CNAME_BUSINESSAMOUNT
+//                                   (numbers) CNAME_MATCHTIME CNAME_FARE1
+// QUERY_HIS_LUCKYINFO               QueryHisLuckyinfo -> CNAME_OCCURDATE CNAME_BUSINESSNAME CNAME_STOCKCODE CNAME_STOCKNAME CNAME_OCCURBALANCE
+//                                   CNAME_POSTBALANCE CNAME_FARE CNAME_FARE1
 // QUERY_POSITION(_SINGLE_PRODUCT)   PositionModel, PositionSpModel -> SecuritiesField SecurityCode SecurityName CurrentAmount EnableAmount
 //                                   FrozenAmount CostPrice LastPrice MarketValue IncomeBalance
 // QUERY_POSITION_SINGLE_PRODUCT_WITH_POSITION_STR   DeliveryViewModel -> stockcode productcode productname productholder recordtime position approvalstatus
 // SUBSCRIBE_DELIVERY_APPLY, CANCEL_SUBSCRIBE_DELIVERY_APPLY, NEW_SUBSCRIBE   DeliveryViewModel, SubscribeSpViewModel -> ReturnCode, ErrorInfo
 // QUERY_SUBSCRIBE_INFO              SubscribeSpViewModel -> NAME SGMIN SGMAX FXSL SJZQSGR ZQBZHSJ KHFXSJ KHFXSL ZQSSGSJ FXJG
 // QUERY_SUBSCRIBE(_DISTRIBUTION/_SUCCESS)   QuerySubscribeSpViewModel reads hidden keys only; rows carry the subscription's own fields
+//                                   (its numbers; its won amount and balance)
 // QUERY_MAIN_BANK, QUERY_BANK       CashInView, CashOutView -> BankName, BankCode; ModifyInfoView -> RspMsgFieldDef BankCode BankName BulletinBoard
 // CASH_IN_APPLY, CASH_OUT_APPLY, CASH_IN_OUT_INSERT   CashInView, CashOutView -> ApplyID
 // CASH_IN_OUT_CANCLE, CASH_IN_OUT_ACTION   QueryCashInOut -> ReturnCode, ErrorInfo
@@ -68,8 +77,8 @@ namespace Servers
     /// <summary>
     /// The accounts of ServersData/accounts.json and the answers to trade and common units.
     /// Entrust direction: "B" or "1" buys, "S" or "2" sells. An open order (status "2") freezes
-    /// its money or its shares; a cancelled one has status "6". A cash application is pending
-    /// ("I") until cancelled ("R"); a pending withdrawal and a subscription freeze their money.
+    /// its money or its shares; a cancelled one has status "6", a traded one "8". A cash
+    /// application is pending ("I") until cancelled ("R"); a pending withdrawal freezes its money.
     /// </summary>
     public class TradeBook
     {
@@ -95,6 +104,10 @@ namespace Servers
         {
             "STOCK_CODE", "STOCK_NAME", "STOCK_PRICE", "APPLY_AMOUNT", "APPLY_BALANCE", "APPLY_DATE", "APPLY_TIME"
         };
+
+        private static readonly string[] DistributionKeys = { "STOCK_CODE", "STOCK_NAME", "APPLY_DATE", "APPLY_TIME", "START_NO", "NO_COUNT" };
+
+        private static readonly string[] LuckyKeys = { "STOCK_CODE", "STOCK_NAME", "APPLY_DATE", "LUCKY_AMOUNT", "LUCKY_BALANCE", "POST_BALANCE" };
 
         private static readonly string[] IssueKeys = { "SGMIN", "SGMAX", "FXSL", "SJZQSGR", "ZQBZHSJ", "KHFXSJ", "KHFXSL", "ZQSSGSJ", "FXJG" };
 
@@ -245,7 +258,7 @@ namespace Servers
             {
                 case Define.QUERY_TRADE_CODE_INFO:
                     var codes = new Table("STOCK_CODE", "PRICE_STEP", "BUY_UNIT", "SELL_UNIT");
-                    _market.Stocks.Where(s => !s.IsIndex).ToList().ForEach(s => codes.Add(s.Code, "10", s.Lot.ToString(), s.Lot.ToString()));
+                    _market.Stocks.Where(s => !s.IsIndex).ToList().ForEach(s => codes.Add(s.Code, (s.Step * 1000).ToString("0"), s.Lot.ToString(), s.Lot.ToString()));
                     return codes;
                 case Define.QUERY_ASSET_SINGLE_PRODUCT:
                     return SpAsset(a);
@@ -274,23 +287,36 @@ namespace Servers
                 case Define.QUERY_HIS_ENTRUST_SINGLE_PRODUCT:
                     return Rows(OrderKeys, InRange(a.Orders.Where(o => o["EXCHANGE_TYPE"] == "SP"), "ENTRUST_DATE", req));
                 case Define.QUERY_TRADE:
-                    return new Table("Symbol", "ZQMC", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "EntrustProp", "BusinessTime", "BusinessNo");
                 case Define.QUERY_TRADE_SINGLE_PRODUCT:
-                    return new Table("Symbol", "SPMC", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "EntrustProp", "BusinessTime", "SBUSINESSNO");
+                    bool spTrade = funcNo == Define.QUERY_TRADE_SINGLE_PRODUCT;
+                    return Rows(new[] { "Symbol", spTrade ? "SPMC" : "ZQMC", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "EntrustProp",
+                        "BusinessTime", spTrade ? "SBUSINESSNO" : "BusinessNo" }, Trades(a, spTrade).Where(t => t["ENTRUST_DATE"] == Today),
+                        t => new[] { t["STOCK_CODE"], t["STOCK_NAME"], IsBuy(t) ? "1" : "2", t["BUSINESS_AMOUNT"], t["BUSINESS_PRICE"], t["BUSINESS_BALANCE"],
+                            t["ENTRUST_PROP"], t["ENTRUST_TIME"], t["BUSINESS_NO"] });
                 case Define.QUERY_HIS_TRADE:
-                    return new Table("stock_code", "stock_name", "entrust_bs", "business_amount", "business_price", "business_balance", "occur_balance", "business_time", "init_date");
+                    return Rows(new[] { "stock_code", "stock_name", "entrust_bs", "business_amount", "business_price", "business_balance", "occur_balance",
+                        "business_time", "init_date" }, InRange(Trades(a, false), "ENTRUST_DATE", req), t => HisTrade(t, IsBuy(t) ? "1" : "2"));
                 case Define.QUERY_HIS_TRADE_SINGLE_PRODUCT:
-                    return new Table("StockCode", "StockName", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "OccurBalance", "BusinessTime", "InitDate");
+                    return Rows(new[] { "StockCode", "StockName", "EntrustBs", "BusinessAmount", "BusinessPrice", "BusinessBalance", "OccurBalance",
+                        "BusinessTime", "InitDate" }, InRange(Trades(a, true), "ENTRUST_DATE", req),
+                        t => HisTrade(t, IsBuy(t) ? CoreConstant.EntrustBsBuy : CoreConstant.EntrustBsSell));
                 case Define.QUERY_HIS_DELIVERY:
-                    return new Table("business_name", "stock_code", "stock_name", "entrust_bs", "business_amount", "business_price",
-                        "business_balance", "occur_balance", "post_amount", "post_balance", "fare", "business_time", "occur_date");
+                    return Rows(new[] { "business_name", "stock_code", "stock_name", "entrust_bs", "business_amount", "business_price",
+                        "business_balance", "occur_balance", "post_amount", "post_balance", "fare", "business_time", "occur_date" },
+                        InRange(Trades(a, false), "ENTRUST_DATE", req), t => Delivery(t, IsBuy(t) ? "证券买入" : "证券卖出", IsBuy(t) ? "2" : "1"));
                 case Define.QUERY_HIS_DELIVERY_SINGLE_PRODUCT:
-                    return new Table("businessflag", "stockcode", "stockname", "entrustbs", "businessamount", "businessprice",
-                        "businessbalance", "occurbalance", "postamount", "postbalance", "fare2", "businesstime", "initdate");
+                    return Rows(new[] { "businessflag", "stockcode", "stockname", "entrustbs", "businessamount", "businessprice",
+                        "businessbalance", "occurbalance", "postamount", "postbalance", "fare2", "businesstime", "initdate" },
+                        InRange(Trades(a, true), "ENTRUST_DATE", req), t => Delivery(t, IsBuy(t) ? "4001" : "4002", IsBuy(t) ? "1" : "2"));
                 case Define.QUERY_HIS_MATCHINFO:
-                    return new Table("CNAME_OCCURDATE", "CNAME_BUSINESSNAME", "CNAME_POSTBALANCE", "CNAME_BUSINESSAMOUNT", "CNAME_MATCHTIME", "CNAME_FARE1");
+                    return Rows(new[] { "CNAME_OCCURDATE", "CNAME_BUSINESSNAME", "CNAME_POSTBALANCE", "CNAME_BUSINESSAMOUNT",
+                        "CNAME_MATCHTIME", "CNAME_FARE1" }, InRange(a.Subscriptions, "APPLY_DATE", req),
+                        s => new[] { s["APPLY_DATE"], s["STOCK_NAME"] + "配号", s["START_NO"], s["NO_COUNT"], s["APPLY_TIME"], "0.00" });
                 case Define.QUERY_HIS_LUCKYINFO:
-                    return new Table("CNAME_OCCURDATE", "CNAME_BUSINESSNAME", "CNAME_STOCKCODE", "CNAME_STOCKNAME", "CNAME_OCCURBALANCE", "CNAME_POSTBALANCE", "CNAME_FARE", "CNAME_FARE1");
+                    return Rows(new[] { "CNAME_OCCURDATE", "CNAME_BUSINESSNAME", "CNAME_STOCKCODE", "CNAME_STOCKNAME",
+                        "CNAME_OCCURBALANCE", "CNAME_POSTBALANCE", "CNAME_FARE", "CNAME_FARE1" },
+                        InRange(a.Subscriptions, "APPLY_DATE", req).Where(s => s["LUCKY_AMOUNT"] != "0"),
+                        s => new[] { s["APPLY_DATE"], "中签", s["STOCK_CODE"], s["STOCK_NAME"], Money(-Number(s["LUCKY_BALANCE"])), s["POST_BALANCE"], "0.00", "0.00" });
                 case Define.QUERY_POSITION:
                 case Define.QUERY_POSITION_SINGLE_PRODUCT:
                     return Positions(a, Get(req, "STOCK_CODE"));
@@ -311,8 +337,9 @@ namespace Servers
                 case Define.QUERY_SUBSCRIBE:
                     return Rows(SubscriptionKeys, a.Subscriptions.Where(s => Get(req, "STOCK_CODE") == null || s["STOCK_CODE"] == Get(req, "STOCK_CODE")));
                 case Define.QUERY_SUBSCRIBE_DISTRIBUTION:
+                    return Rows(DistributionKeys, a.Subscriptions.Where(s => Get(req, "STOCK_CODE") == null || s["STOCK_CODE"] == Get(req, "STOCK_CODE")));
                 case Define.QUERY_SUBSCRIBE_SUCCESS:
-                    return new Table(SubscriptionKeys);
+                    return Rows(LuckyKeys, a.Subscriptions.Where(s => s["LUCKY_AMOUNT"] != "0" && (Get(req, "STOCK_CODE") == null || s["STOCK_CODE"] == Get(req, "STOCK_CODE"))));
                 case Define.QUERY_SUBSCRIBE_INFO:
                     var issues = new Table(new[] { "NAME" }.Concat(IssueKeys).ToArray());
                     _market.Stocks.Where(s => s.Issue != null && (Get(req, "STOCK_CODE") == null || s.Code == Get(req, "STOCK_CODE")))
@@ -401,6 +428,36 @@ namespace Servers
             return table;
         }
 
+        private static Table Rows(string[] keys, IEnumerable<Dictionary<string, string>> records, Func<Dictionary<string, string>, string[]> values)
+        {
+            var table = new Table(keys);
+            foreach (var record in records)
+            {
+                table.Add(values(record));
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The traded orders of the single-product (sp) or share account.
+        /// </summary>
+        private static IEnumerable<Dictionary<string, string>> Trades(Account a, bool sp)
+        {
+            return a.Orders.Where(o => o["ENTRUST_STATUS"] == "8" && (o["EXCHANGE_TYPE"] == "SP") == sp);
+        }
+
+        private static string[] HisTrade(Dictionary<string, string> t, string bs)
+        {
+            return new[] { t["STOCK_CODE"], t["STOCK_NAME"], bs, t["BUSINESS_AMOUNT"], t["BUSINESS_PRICE"], t["BUSINESS_BALANCE"],
+                t["OCCUR_BALANCE"], t["ENTRUST_TIME"], t["ENTRUST_DATE"] };
+        }
+
+        private static string[] Delivery(Dictionary<string, string> t, string business, string bs)
+        {
+            return new[] { business, t["STOCK_CODE"], t["STOCK_NAME"], bs, t["BUSINESS_AMOUNT"], t["BUSINESS_PRICE"], t["BUSINESS_BALANCE"],
+                t["OCCUR_BALANCE"], t["POST_AMOUNT"], t["POST_BALANCE"], "0.00", t["ENTRUST_TIME"], t["ENTRUST_DATE"] };
+        }
+
         private Table Login(string id, string password, ISet<string> loggedIn)
         {
             Account a;
@@ -433,7 +490,7 @@ namespace Servers
 
         /// <summary>
         /// Money held back on the single-product (sp) or share account: open buys, and on the
-        /// single-product account pending withdrawals and subscriptions.
+        /// single-product account pending withdrawals.
         /// </summary>
         private static decimal Frozen(Account a, bool sp)
         {
@@ -442,7 +499,6 @@ namespace Servers
             if (sp)
             {
                 frozen += a.CashApplies.Where(c => c[TradeField.TRANS_TYPE] == "2" && c[TradeField.TRANS_STATUS] == "I").Sum(c => Number(c[TradeField.TRANS_CASH]));
-                frozen += a.Subscriptions.Sum(s => Number(s["APPLY_BALANCE"]));
             }
             return frozen;
         }
@@ -496,12 +552,14 @@ namespace Servers
         private Table OrderInsert(Account a, Dictionary<string, string> req, bool sp)
         {
             var stock = _market.Find(Get(req, "STOCK_CODE") ?? "");
-            decimal price, amount;
             if (stock == null || stock.IsIndex)
             {
                 return Table.Refused("证券代码不存在");
             }
-            if (!TryAmount(req, "ENTRUST_PRICE", out price) || !TryAmount(req, "ENTRUST_AMOUNT", out amount) || amount % 1 != 0)
+            string prop = Get(req, "ENTRUST_PROP") ?? "0";
+            decimal current = LastPrice(stock.Code);
+            decimal price = current, amount;
+            if ((prop == "0" && !TryAmount(req, "ENTRUST_PRICE", out price)) || !TryAmount(req, "ENTRUST_AMOUNT", out amount) || amount % 1 != 0)
             {
                 return Table.Refused("委托价格或数量不正确");
             }
@@ -514,7 +572,7 @@ namespace Servers
                 { "ENTRUST_BS", bs ?? "" },
                 { "ENTRUST_PRICE", Money(price) },
                 { "ENTRUST_AMOUNT", amount.ToString("0") },
-                { "ENTRUST_PROP", Get(req, "ENTRUST_PROP") ?? "0" },
+                { "ENTRUST_PROP", prop },
                 { "BUSINESS_AMOUNT", "0" },
                 { "BUSINESS_PRICE", "0.00" },
                 { "ENTRUST_STATUS", "2" },
@@ -542,9 +600,66 @@ namespace Servers
                 }
             }
             a.Orders.Add(order);
+            if (prop != "0" || (IsBuy(order) ? price >= current : price <= current))
+            {
+                Fill(a, order, current, sp);
+            }
             var table = new Table("entrust_no", "desc").Add(order["ENTRUST_NO"], "委托编号 " + order["ENTRUST_NO"]);
             table.OtherInfos["ENTRUST_TOKEN"] = a.ClientId + "-" + ++a.Serial;
             return table;
+        }
+
+        /// <summary>
+        /// Trades the whole order at price: moves the cash and the holding and records the trade
+        /// on the order.
+        /// </summary>
+        private static void Fill(Account a, Dictionary<string, string> order, decimal price, bool sp)
+        {
+            decimal amount = Number(order["ENTRUST_AMOUNT"]);
+            decimal occur = IsBuy(order) ? -price * amount : price * amount;
+            decimal post = Hold(a, order["STOCK_CODE"], IsBuy(order) ? amount : -amount, price);
+            if (sp)
+            {
+                a.SpCash += occur;
+            }
+            else
+            {
+                a.ShareCash += occur;
+            }
+            order["ENTRUST_STATUS"] = "8";
+            order["BUSINESS_AMOUNT"] = amount.ToString("0");
+            order["BUSINESS_PRICE"] = Money(price);
+            order["BUSINESS_BALANCE"] = Money(price * amount);
+            order["BUSINESS_NO"] = (++a.Serial).ToString(CultureInfo.InvariantCulture);
+            order["OCCUR_BALANCE"] = Money(occur);
+            order["POST_AMOUNT"] = post.ToString("0");
+            order["POST_BALANCE"] = Money(sp ? a.SpCash : a.ShareCash);
+        }
+
+        /// <summary>
+        /// Adds amount shares bought at price to the holding of code (or takes them off when
+        /// negative; an emptied holding goes); returns the shares held after.
+        /// </summary>
+        private static decimal Hold(Account a, string code, decimal amount, decimal price)
+        {
+            var holding = a.Holdings.FirstOrDefault(h => h["Code"] == code);
+            if (holding == null)
+            {
+                holding = new Dictionary<string, string> { { "Code", code }, { "Amount", "0" }, { "Cost", "0" }, { "RecordTime", Today } };
+                a.Holdings.Add(holding);
+            }
+            decimal held = Number(holding["Amount"]);
+            decimal post = held + amount;
+            if (amount > 0)
+            {
+                holding["Cost"] = Money((held * Number(holding["Cost"]) + amount * price) / post);
+            }
+            holding["Amount"] = post.ToString("0");
+            if (post == 0)
+            {
+                a.Holdings.Remove(holding);
+            }
+            return post;
         }
 
         private static Table Withdraw(Account a, string entrustNo)
@@ -641,6 +756,14 @@ namespace Servers
             {
                 return Table.Refused("可用资金不足");
             }
+            int count = (int)(amount / lot);
+            int start = 10000001 + _accounts.Values.SelectMany(x => x.Subscriptions).Where(x => x["STOCK_CODE"] == stock.Code).Sum(x => int.Parse(x["NO_COUNT"]));
+            decimal lucky = Enumerable.Range(start, count).Count(n => n % 10 == 1) * lot;
+            if (lucky > 0)
+            {
+                a.SpCash -= lucky * price;
+                Hold(a, stock.Code, lucky, price);
+            }
             var subscription = new Dictionary<string, string>
             {
                 { "STOCK_CODE", stock.Code },
@@ -649,7 +772,12 @@ namespace Servers
                 { "APPLY_AMOUNT", amount.ToString("0") },
                 { "APPLY_BALANCE", Money(price * amount) },
                 { "APPLY_DATE", Today },
-                { "APPLY_TIME", Now }
+                { "APPLY_TIME", Now },
+                { "START_NO", start.ToString(CultureInfo.InvariantCulture) },
+                { "NO_COUNT", count.ToString(CultureInfo.InvariantCulture) },
+                { "LUCKY_AMOUNT", lucky.ToString("0") },
+                { "LUCKY_BALANCE", Money(lucky * price) },
+                { "POST_BALANCE", Money(a.SpCash) }
             };
             a.Subscriptions.Add(subscription);
             return Rows(SubscriptionKeys, new[] { subscription });
