@@ -11,6 +11,7 @@ using Com.Tornenor.Net.Protocol.Quote.Candlestick;
 using Com.Tornenor.Net.Protocol.Quote.GeneralSort;
 using Com.Tornenor.Net.Protocol.Quote.Init;
 using Com.Tornenor.Net.Protocol.Quote.Realtime;
+using Com.Tornenor.Net.Protocol.Quote.Server;
 using Com.Tornenor.Net.Protocol.Quote.StockTick;
 using Com.Tornenor.Net.Protocol.Quote.Trend;
 using Com.Tornenor.Net.Protocol.Quote.Utilities;
@@ -167,6 +168,7 @@ namespace Tornenor.Quote.Core
         {
             PrintConnInfo(sender as NetClient, "======连接建立======");
             QuoteManager.GetInitialInfo();
+            QuoteManager.GetServerTime();
         }
 
         private void QuoteSpCreated(object sender, NetEventArgs e)
@@ -395,6 +397,14 @@ namespace Tornenor.Quote.Core
                 {
                     GotGeneralSort((AnsGeneralSort)message);
                 }
+            }
+            else if (message is AnsServerTime)
+            {
+                // 服务器时间(yyyyMMdd, HHmmss)按本地时间换成 Unix 秒, 状态栏时钟据此走时
+                var answer = (AnsServerTime)message;
+                var time = new DateTime(answer.Date / 10000, answer.Date / 100 % 100, answer.Date % 100,
+                    answer.Time / 10000, answer.Time / 100 % 100, answer.Time % 100);
+                MessageCenter.Instance().GotMessage(CtrlMessage.CreateMessage(MessageType.ServerTime, (uint)new DateTimeOffset(time).ToUnixTimeSeconds()));
             }
         }
 

@@ -9,6 +9,7 @@ using Com.Tornenor.Net.Protocol.Quote.AutoPush;
 using Com.Tornenor.Net.Protocol.Quote.Candlestick;
 using Com.Tornenor.Net.Protocol.Quote.Init;
 using Com.Tornenor.Net.Protocol.Quote.Realtime;
+using Com.Tornenor.Net.Protocol.Quote.Server;
 using Com.Tornenor.Net.Protocol.Quote.Trend;
 using Com.Tornenor.Net.Protocol.Quote.Utilities;
 using Tornenor.Base.Common;
@@ -78,6 +79,19 @@ namespace WelreTro.Tests.Servers
             Assert.Equal(trend.Size, trend.PriceVolItems.Count);
             Assert.Equal(trend.RealTime.NewPrice, trend.PriceVolItems.Last().NewPrice);
             Assert.Equal(trend.RealTime.Total, trend.PriceVolItems.Last().Total);
+        }
+
+        [Fact]
+        public void ServerTimeAnswersTheServersClock()
+        {
+            var session = _fixture.Open(ServerName.Quote);
+
+            var before = DateTime.Now.AddSeconds(-1);
+            var answer = StandInFixture.Request<AnsServerTime>(session, () => QuoteManager.GetServerTime(), a => true);
+            var time = new DateTime(answer.Date / 10000, answer.Date / 100 % 100, answer.Date % 100,
+                answer.Time / 10000, answer.Time / 100 % 100, answer.Time % 100);
+
+            Assert.InRange(time, before, DateTime.Now);
         }
 
         [Fact]
