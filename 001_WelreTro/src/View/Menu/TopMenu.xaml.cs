@@ -164,6 +164,11 @@ namespace WelreTro.View.Menu
             SeparatorItem1.Visibility = visibleFlag;
         }
 
+        private void SuggestItem_Click(object sender, RoutedEventArgs e)
+        {
+            new Info.Suggest { Owner = Application.Current.MainWindow }.ShowDialog();
+        }
+
         /// <summary>
         /// Clicking a themed entry checks its radio button icon as well.
         /// </summary>
