@@ -43,6 +43,10 @@ namespace WelreTro {
     private static readonly object LoadLocked = new object();
     private Timer _timer;
     private TopMenu _topMenu;
+    private static readonly Dictionary<string, string> TopMenuViews = new Dictionary<string, string> {
+      { "QuoteList", "QuoteHome" }, { "Trend", "GraphicTrend" }, { "Candle", "GraphicCandle" },
+      { "Tick", "GraphicOhlc" }, { "PriceDistribute", "GraphicLine" }
+    };
     #endregion
     #region Constructor
     public MainWindow(DebugDelegate info) {
@@ -72,12 +76,13 @@ namespace WelreTro {
         WindowState = WindowState.Maximized;
         ////绑定事件
         Closing += OnClosing;
-        Loaded += OnLoaded;
         KeyDown += OnKeyDown;
         ////注册消息响应，传入当前窗口
         MessageCenter.Instance().RegisterHandler(this);
         Messenger.Default.Register<CtrlMessage>(this, MessageHandler);
 
+        ////公告须在公共会话连接(发出 R_LOAD)之前建好, 才能收到应答
+        new Notice();
         ////初始化逻辑
         InitLogic();
       }
@@ -278,7 +283,12 @@ namespace WelreTro {
           BarStatus.SetConnStatus(status.ConnTypeValue, status.ConnStatusValue);
         }
           break;
-        case MessageType.ForwardShareInfo: {
+        case MessageType.ForwardShareInfo:
+        case MessageType.HandleF10:
+        case MessageType.F10ContextMenuClicked:
+        case MessageType.ACTION_QUOTE_F10:
+        case MessageType.LeadToF10:
+        case MessageType.LoadSideView: {
           ShareInfo shareInfo = new ShareInfo {
             Owner = Application.Current.MainWindow,
             RelatedSecurity = message.Data as Tornenor.Base.Common.Security
@@ -377,7 +387,7 @@ namespace WelreTro {
         }
           break;
         case MessageType.RemoveTradeLogin: {
-          var msg = "msgEnsureCloseCurUserConn";
+          var msg = CoreResource.GetString("msgEnsureCloseCurUserConn");
           ////提示是否要关闭交易系统
           var result = FXMessageManager.Instance().Show(msg, CoreResource.GetString("msgPrompt"), MessageBoxButton.YesNo, MessageBoxImage.Question, Tornenor.Expression.MsgDirection.None, null);
 
@@ -427,6 +437,16 @@ namespace WelreTro {
           break;
         case MessageType.SetTopMenu: {
             _topMenu.SetMenu((string)message.Data);
+        }
+          break;
+        case MessageType.GotSetCurView: {
+          ////行情界面名换成顶部菜单的界面名, 如 "Trend-600000" 换成 "GraphicTrend-600000"
+          var items = ((string)message.Data).Split(new[] { '-' }, 2);
+          string menuView;
+          if (TopMenuViews.TryGetValue(items[0], out menuView)) {
+            items[0] = menuView;
+          }
+          _topMenu.SetMenu(string.Join("-", items));
         }
           break;
       }
@@ -555,10 +575,6 @@ namespace WelreTro {
       else {
         cancelEventArgs.Cancel = true;
       }
-    }
-
-    private void OnLoaded(object sender, RoutedEventArgs routedEventArgs) {
-      var box = new Notice { Owner = this };
     }
 
     private void SavePropertySettings() {

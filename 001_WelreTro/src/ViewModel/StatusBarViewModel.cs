@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
@@ -135,6 +136,18 @@ namespace WelreTro.ViewModel
                 return new RelayCommand(command);
             }
         }
+
+        /// <summary>
+        /// 锁定交易区, 输入当前账户的登录密码才能解锁
+        /// </summary>
+        public ICommand LockTrade
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return new RelayCommand(() => Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.LockTrade, null)));
+            }
+        }
         /// <summary>
         /// This puts the bar back to its logged-out state: unknown status, trade hidden and no
         /// accounts listed. The collection instance is kept and emptied rather than replaced, so
@@ -143,7 +156,7 @@ namespace WelreTro.ViewModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ResetUserCurrentStatus()
         {
-            UserCurrentStatus = StringId.IDS_UNKNOWN;
+            UserCurrentStatus = CoreResource.GetString(StringId.IDS_UNKNOWN);
             ShowTrade = false;
             AccountDataList.Clear();
         }

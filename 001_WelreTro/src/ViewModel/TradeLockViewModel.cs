@@ -76,9 +76,7 @@ namespace WelreTro.ViewModel
                     }
                     else
                     {
-                        // Unlike the other tips, this one is assigned as the key text itself
-                        // rather than being looked up through CoreResource.
-                        TextTip = "tornenor_trade_lock_error_message";
+                        TextTip = CoreResource.GetString("tornenor_trade_lock_error_message");
                         // The password is cleared after a failed attempt so the user has to enter
                         // it again.
                         Password = "";
