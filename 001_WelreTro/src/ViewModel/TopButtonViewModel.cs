@@ -29,7 +29,7 @@ namespace WelreTro.ViewModel
                 // command executes, and opens the page through the shell's default browser.
                 try
                 {
-                    var command = new Action(() => Process.Start("http://www.trader.example/service/activities.html"));
+                    var command = new Action(() => Process.Start(new ProcessStartInfo("http://www.trader.example/service/activities.html") { UseShellExecute = true }));
                     return new RelayCommand(command);
                 }
                 catch (Exception)
@@ -45,7 +45,7 @@ namespace WelreTro.ViewModel
             {
                 try
                 {
-                    var command = new Action(() => Process.Start("http://www.trader.example"));
+                    var command = new Action(() => Process.Start(new ProcessStartInfo("http://www.trader.example") { UseShellExecute = true }));
                     return new RelayCommand(command);
                 }
                 catch (Exception)
