@@ -315,11 +315,11 @@ namespace WelreTro.ViewModel
                               {
                                   if (Price != null && Quantity != null)
                                   {
-                                      // The price is rounded to PriceDecimals places and the
-                                      // quantity to a whole number before the confirmation text is
-                                      // built. This keeps the dialog showing exactly the values
-                                      // sent in the order.
-                                      double p = CommonUtil.FormatPriceDouble((double)Price, int.Parse(PriceDecimals));
+                                      // The price is rounded to the decimals the price box shows
+                                      // (PriceFormatString, e.g. "F3") and the quantity to a whole
+                                      // number before the confirmation text is built. This keeps
+                                      // the dialog showing exactly the values sent in the order.
+                                      double p = CommonUtil.FormatPriceDouble((double)Price, int.Parse(PriceFormatString.Substring(1)));
                                       int q = (int)CommonUtil.FormatPriceDouble((double)Quantity, 0);
                                       string msg = CoreResource.GetString("confirm_insert_sh_order") + Symbol + "，" + CoreResource.GetString("name") + SymbolName + "，";
                                       // SelectedProp must be set before this point, because it is

@@ -5,7 +5,7 @@ namespace Tornenor.Base.Common
     /// </summary>
     public class FXConstant
     {
-        public const string FX_MONEYTYPE_RMB = "FX_MONEYTYPE_RMB";
-        public const string FX_MONEYTYPE_USD = "FX_MONEYTYPE_USD";
+        public const string FX_MONEYTYPE_RMB = "yuan";
+        public const string FX_MONEYTYPE_USD = "dollar";
     }
 }

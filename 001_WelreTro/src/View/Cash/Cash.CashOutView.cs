@@ -81,7 +81,7 @@ namespace WelreTro.View.Cash {
 			if(theResult == MessageBoxResult.Yes ||
 				 theResult == MessageBoxResult.OK) {
 				CoreComm.Instance().ReqCashOutApply(
-					theBankAccount, theAmount, FXConstant.FX_MONEYTYPE_USD, "");
+					theBankAccount, theAmount, "dollar", "");
 			}
 		}
 
