@@ -11,6 +11,7 @@ using System.Windows.Input;
 using Tornenor.Base.Common;
 using Tornenor.Base.Core;
 using Tornenor.Base.Util;
+using Tornenor.Quote.Core;
 using WelreTro.Core;
 using WelreTro.ViewModel.Base;
 using WelreTro.ViewModel.Model;
@@ -318,9 +319,36 @@ namespace WelreTro.ViewModel
             get { return null; }
         }
 
+        /// <summary>
+        /// A code found in the quote cache fills the name and quick prices; a limit order with no
+        /// price yet gets the best ask, else the last price, else the previous close. Cash and
+        /// the buyable quantity are then asked for. An unknown code clears the name.
+        /// </summary>
         public virtual ICommand SymbolInputDone
         {
-            get { return null; }
+            get
+            {
+                return new RelayCommand(() =>
+                {
+                    Security security;
+                    if (!QuoteCacheInstance.Instance().AllSecurities.TryGetValue(Symbol, out security))
+                    {
+                        SymbolName = string.Empty;
+                        SetQuickPrices(null);
+                        return;
+                    }
+                    SymbolName = security.StockName;
+                    UpPrice = security.UpPrice;
+                    SetQuickPrices(security);
+                    Tick tick = security.CurrentTick;
+                    if ((SelectedProp == null || SelectedProp.Value == "0") && tick != null && (Price == null || Price == 0))
+                    {
+                        Price = CommonUtil.FormatPriceDouble(tick.SellPrice1 != 0 ? tick.SellPrice1 : (tick.NewPrice != 0 ? tick.NewPrice : security.PrevClose), 2);
+                    }
+                    ReqQueryAsset.Execute(null);
+                    ReqBuyAvailable.Execute(null);
+                });
+            }
         }
 
         public ICommand FlashBuy
@@ -344,8 +372,6 @@ namespace WelreTro.ViewModel
                             // that does not parse leaves the current Price unchanged.
                             if (string.IsNullOrEmpty(field.Price))
                             {
-                                // SymbolInputDone returns null in this class, so this path needs a
-                                // subclass that overrides it.
                                 SymbolInputDone.Execute(null);
                                 return;
                             }
@@ -360,8 +386,6 @@ namespace WelreTro.ViewModel
                         }
 
                         ReqQueryAsset.Execute(null);
-                        // ReqBuyAvailable also returns null here; a subclass has to supply it
-                        // before FlashBuy can finish.
                         ReqBuyAvailable.Execute(null);
 
                         TradeField = null;
@@ -381,9 +405,22 @@ namespace WelreTro.ViewModel
             }
         }
 
+        /// <summary>
+        /// Asks for the quantity buyable at the entered price and order type; without a code or a
+        /// price nothing is sent.
+        /// </summary>
         public virtual ICommand ReqBuyAvailable
         {
-            get { return null; }
+            get
+            {
+                return new RelayCommand(() =>
+                {
+                    if (!string.IsNullOrEmpty(Symbol) && Price != null && SelectedProp != null)
+                    {
+                        CoreComm.Instance().ReqBuyAvailable(Symbol, (double)Price, SelectedProp.Value, UniqueId);
+                    }
+                });
+            }
         }
 
         /// <summary>
@@ -436,6 +473,57 @@ namespace WelreTro.ViewModel
         }
 
         #endregion 按钮命令
+
+        #region 响应
+
+        /// <summary>
+        /// Replies carrying another screen's token are ignored.
+        /// </summary>
+        public override void ResQueryAsset(WfDataSet dataset)
+        {
+            if (dataset.Token != null && dataset.Token.CtrlToken != UniqueId)
+            {
+                return;
+            }
+            if (dataset.ReturnCode == 0 && dataset.Value.Count > 0)
+            {
+                MoneyAvailable = dataset.Value[0]["可用金额"];
+            }
+        }
+
+        public override void ResBuyAvailable(WfDataSet dataset)
+        {
+            if (dataset.Token != null && dataset.Token.CtrlToken != UniqueId)
+            {
+                return;
+            }
+            Available = dataset.ReturnCode == 0 ? dataset.Value[0]["max_buy_shares_num"] : string.Empty;
+        }
+
+        /// <summary>
+        /// Either way the share lists are asked to refresh once the message is closed; an accepted
+        /// order also clears the form but the code, a refused one shows the server's reason.
+        /// </summary>
+        public override void ResOrderInsert(WfDataSet dataset)
+        {
+            if (dataset.Token != null && dataset.Token.CtrlToken != UniqueId)
+            {
+                return;
+            }
+            bool ok = dataset.ReturnCode == 0;
+            var dialog = new DialogMessage(ok ? CoreResource.GetString("order_successful") + dataset.Value[0]["desc"] : dataset.ErrorInfo,
+                result => Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.RefreshCurQueryShare, null)));
+            dialog.Caption = CoreResource.GetString(ok ? "order_successfully" : "order_failed");
+            dialog.Button = MessageBoxButton.OK;
+            dialog.Icon = ok ? MessageBoxImage.Asterisk : MessageBoxImage.Error;
+            if (ok)
+            {
+                ResetExceptSymbol.Execute(null);
+            }
+            Messenger.Default.Send(dialog, UniqueId);
+        }
+
+        #endregion 响应
 
         #region 公共方法
 

@@ -1,11 +1,18 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Tornenor.Base.Common;
+using Tornenor.Base.Const;
 using Tornenor.Base.Core;
+using Tornenor.Base.Util;
+using Tornenor.Quote.Core;
+using WelreTro.Core;
 using WelreTro.ViewModel.Base;
 using WelreTro.ViewModel.Model;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
@@ -212,9 +219,34 @@ namespace WelreTro.ViewModel
             }
         }
 
+        /// <summary>
+        /// A code found in the quote cache fills the name and quick prices; with no price yet the
+        /// best bid is proposed, else the last price, else the previous close. The sellable
+        /// quantity is then asked for. An unknown code clears the name.
+        /// </summary>
         public virtual ICommand SymbolInputDone
         {
-            get { return null; }
+            get
+            {
+                return new RelayCommand(() =>
+                {
+                    Security security;
+                    if (!QuoteCacheInstance.Instance().AllSecurities.TryGetValue(this.Symbol, out security))
+                    {
+                        this.SymbolName = string.Empty;
+                        this.SetQuickPrices(null);
+                        return;
+                    }
+                    this.SymbolName = security.StockName;
+                    this.SetQuickPrices(security);
+                    Tick tick = security.CurrentTick;
+                    if (tick != null && (this.Price == null || this.Price == 0))
+                    {
+                        this.Price = CommonUtil.FormatPriceDouble(tick.BuyPrice1 != 0 ? tick.BuyPrice1 : (tick.NewPrice != 0 ? tick.NewPrice : security.PrevClose), 2);
+                    }
+                    this.ReqSellAvailable.Execute(null);
+                });
+            }
         }
 
         public ICommand FlashSell
@@ -238,9 +270,6 @@ namespace WelreTro.ViewModel
                             // called here and TradeField stays set.
                             if (string.IsNullOrEmpty(field.Price))
                             {
-                                // SymbolInputDone and ReqSellAvailable return null in this class,
-                                // so a subclass must override them before FlashSell can run
-                                // without a null dereference.
                                 this.SymbolInputDone.Execute(null);
                                 return;
                             }
@@ -257,14 +286,89 @@ namespace WelreTro.ViewModel
             }
         }
 
+        /// <summary>
+        /// The sellable quantity is the holding's enable amount in the position answer. All
+        /// positions are asked for, so a position list that takes the same answer stays whole.
+        /// </summary>
         public virtual ICommand ReqSellAvailable
         {
-            get { return null; }
+            get
+            {
+                return new RelayCommand(() =>
+                {
+                    if (!string.IsNullOrEmpty(this.Symbol))
+                    {
+                        CoreComm.Instance().ReqQueryPosition("", this.UniqueId);
+                    }
+                });
+            }
         }
 
+        /// <summary>
+        /// Price and quantity are rounded before the confirmation, so it shows what is sent; the
+        /// sell goes out only after OK or Yes.
+        /// </summary>
         public virtual ICommand OrderInsert
         {
-            get { return null; }
+            get
+            {
+                return new RelayCommand(() =>
+                {
+                    if (this.Price != null && this.Quantity != null)
+                    {
+                        var price = CommonUtil.FormatPriceDouble((double)this.Price, 2);
+                        var quantity = (int)CommonUtil.FormatPriceDouble((double)this.Quantity, 0);
+                        string message = CoreResource.GetString("以价格") + price + CoreResource.GetString("卖出") + this.Symbol + "(" + this.SymbolName + ") " + quantity + CoreResource.GetString("？");
+                        var dialog = new DialogMessage(message, (result) =>
+                        {
+                            if (result == MessageBoxResult.OK || result == MessageBoxResult.Yes)
+                            {
+                                CoreComm.Instance().ReqOrderInsert(this.Symbol, price, quantity, "S", this.SelectedProp.Value, this.UniqueId);
+                            }
+                        });
+                        dialog.Caption = CoreResource.GetString("ConfirmThisTrade");
+                        dialog.Button = MessageBoxButton.OKCancel;
+                        dialog.Icon = MessageBoxImage.Question;
+                        Messenger.Default.Send(dialog, this.UniqueId);
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Only this ticket's own position answer is read; a code not held gives 0.
+        /// </summary>
+        public override void ResQueryPosition(WfDataSet dataset)
+        {
+            if ((dataset.Token != null && dataset.Token.CtrlToken != this.UniqueId) || dataset.ReturnCode != 0)
+            {
+                return;
+            }
+            var row = dataset.Value.FirstOrDefault(r => r[SecuritiesField.SecurityCode] == this.Symbol);
+            this.Available = row == null ? "0" : row[SecuritiesField.EnableAmount];
+        }
+
+        /// <summary>
+        /// Either way the share lists are asked to refresh once the message is closed; an accepted
+        /// order also clears the form but the code.
+        /// </summary>
+        public override void ResOrderInsert(WfDataSet dataset)
+        {
+            if (dataset.Token != null && dataset.Token.CtrlToken != this.UniqueId)
+            {
+                return;
+            }
+            bool ok = dataset.ReturnCode == 0;
+            var dialog = new DialogMessage(ok ? CoreResource.GetString("卖出委托完成，委托号:") + dataset.Value[0]["entrust_no"] : dataset.ErrorInfo,
+                (result) => Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.RefreshCurQueryShare, null)));
+            dialog.Caption = CoreResource.GetString(ok ? "完成" : "失败");
+            dialog.Button = MessageBoxButton.OK;
+            dialog.Icon = ok ? MessageBoxImage.Asterisk : MessageBoxImage.Error;
+            if (ok)
+            {
+                this.ResetExceptSymbol.Execute(null);
+            }
+            Messenger.Default.Send(dialog, this.UniqueId);
         }
 
         public void SetQuickPrices(Security security)
