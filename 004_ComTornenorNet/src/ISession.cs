@@ -17,13 +17,9 @@ namespace Com.Tornenor.Net
 
         event EventHandler<NetEventArgs> Closed;
 
-        event EventHandler<NetEventArgs> Idle;
-
         event EventHandler<NetEventArgs> ExceptionCaught;
 
         event EventHandler<NetEventArgs> MessageReceived;
-
-        event EventHandler<NetEventArgs> MessageSent;
 
         bool IsConnected { get; }
 

@@ -31,10 +31,8 @@ namespace Com.Tornenor.Net
         public event EventHandler<NetEventArgs> Created;
         public event EventHandler<NetEventArgs> Opened;
         public event EventHandler<NetEventArgs> Closed;
-        public event EventHandler<NetEventArgs> Idle;
         public event EventHandler<NetEventArgs> ExceptionCaught;
         public event EventHandler<NetEventArgs> MessageReceived;
-        public event EventHandler<NetEventArgs> MessageSent;
 
         protected Session(ServerConfig config, string serverName, string siteName)
         {
@@ -216,7 +214,6 @@ namespace Com.Tornenor.Net
 
         void ISessionHandler.OnSessionIdle(ISession session)
         {
-            Raise(Idle, new NetEventArgs(session));
         }
 
         void ISessionHandler.OnExceptionCaught(ISession session, Exception cause)
@@ -231,7 +228,6 @@ namespace Com.Tornenor.Net
 
         void ISessionHandler.OnMessageSent(ISession session, IMessage message)
         {
-            Raise(MessageSent, new NetEventArgs(session, message));
         }
 
         public override string ToString()

@@ -22,21 +22,13 @@ namespace Tornenor.Indicator.Tool
         public void Caculate()
         {
             Clear();
+            var values = new double[_source.Count];
+            int begin;
+            int count;
+            TicTacTec.TA.Library.Core.Sma(0, _source.Count - 1, _source.Data, _period, out begin, out count, values);
             for (int i = 0; i < _source.Count; i++)
             {
-                if (i < _period - 1)
-                {
-                    Add(double.NaN);
-                    continue;
-                }
-
-                double sum = 0;
-                for (int p = i - _period + 1; p <= i; p++)
-                {
-                    sum += _source[p];
-                }
-
-                Add(sum / _period);
+                Add(count > 0 && i >= begin ? values[i - begin] : double.NaN);
             }
         }
     }

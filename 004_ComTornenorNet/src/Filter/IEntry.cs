@@ -10,13 +10,5 @@ namespace Com.Tornenor.Net.Filter
         IFilter Filter { get; set; }
 
         INextFilter NextFilter { get; }
-
-        void AddBefore(string name, IFilter filter);
-
-        void AddAfter(string name, IFilter filter);
-
-        void Replace(IFilter newFilter);
-
-        void Remove();
     }
 }

@@ -5,8 +5,5 @@ namespace Com.Tornenor.Net.Filter
     /// </summary>
     public interface IFilterChain
     {
-        ISession Session { get; }
-
-        void AddLast(string name, IFilter filter);
     }
 }

@@ -5,8 +5,6 @@ namespace Com.Tornenor.Net.Message
     /// </summary>
     public interface IMessagePack
     {
-        int HeaderLength { get; }
-
         byte[] Pack(IMessage message);
 
         /// <summary>
@@ -15,7 +13,5 @@ namespace Com.Tornenor.Net.Message
         IMessage Unpack(byte[] buffer, ref int offset);
 
         IMessage Unpack(IMessage message);
-
-        int UnpackHeader(byte[] buffer);
     }
 }

@@ -100,7 +100,7 @@ namespace Tornenor.Base.BaseCtrl
         }
 
         /// <summary>
-        /// 方向键增减越过日期范围时：true 停在最小/最大日期，false 不改变
+        /// 越过日期范围时是否停在最小/最大日期
         /// </summary>
         public bool ClipValueToMinMax
         {
@@ -270,21 +270,11 @@ namespace Tornenor.Base.BaseCtrl
         }
 
         /// <summary>
-        /// 按天增减；越过 DateTime 的范围时按 ClipValueToMinMax 停在边界或不变
+        /// 按天增减
         /// </summary>
         private void StepDays(int days)
         {
-            var current = Value ?? DateTime.Today;
-            var room = days > 0 ? (DateTime.MaxValue - current).TotalDays : (current - DateTime.MinValue).TotalDays;
-            if (room < Math.Abs(days))
-            {
-                if (ClipValueToMinMax)
-                {
-                    Value = days > 0 ? DateTime.MaxValue : DateTime.MinValue;
-                }
-                return;
-            }
-            Value = current.AddDays(days);
+            Value = (Value ?? DateTime.Today).AddDays(days);
         }
 
         private void OnTextBoxTextChanged(object sender, TextChangedEventArgs e)

@@ -82,21 +82,6 @@ namespace Tornenor.Base.API
                 get { return _bars.CloseDouble()[index]; }
             }
 
-            public double First
-            {
-                get { return this[0]; }
-            }
-
-            public double Last
-            {
-                get { return this[Count - 1]; }
-            }
-
-            public double LookBack(int n)
-            {
-                return this[Count - 1 - n];
-            }
-
             public double[] Data
             {
                 get { return _bars.CloseDouble(); }

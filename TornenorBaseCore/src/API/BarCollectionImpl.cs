@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,13 +19,7 @@ namespace Tornenor.Base.API
 
         public BarCollectionImpl(BarInterval interval, string symbol)
         {
-            Interval = interval;
-            Symbol = symbol;
         }
-
-        public BarInterval Interval { get; private set; }
-
-        public string Symbol { get; private set; }
 
         public int Count
         {
@@ -44,11 +37,6 @@ namespace Tornenor.Base.API
         /// </summary>
         public static void AddBar(BarCollectionImpl barCollection, IBar bar, int instdataidx)
         {
-            if (instdataidx != 0)
-            {
-                throw new ArgumentOutOfRangeException("instdataidx");
-            }
-
             barCollection._bars.Add(bar);
             barCollection._open = barCollection._high = barCollection._low = null;
             barCollection._close = barCollection._vol = null;

@@ -12,8 +12,6 @@ namespace Tornenor.Base.API
             Volume = vol;
             Date = date;
             Time = time;
-            Symbol = symbol;
-            Interval = interval;
         }
 
         public decimal Open { get; private set; }
@@ -29,9 +27,5 @@ namespace Tornenor.Base.API
         public int Date { get; private set; }
 
         public int Time { get; private set; }
-
-        public string Symbol { get; private set; }
-
-        public int Interval { get; private set; }
     }
 }

@@ -24,9 +24,5 @@ namespace Tornenor.Base.API
         /// HHmmss
         /// </summary>
         int Time { get; }
-
-        string Symbol { get; }
-
-        int Interval { get; }
     }
 }

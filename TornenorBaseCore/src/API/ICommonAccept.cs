@@ -17,8 +17,6 @@ namespace Tornenor.Base.API
 
         void ResRegister(WfDataSet dataSet);
 
-        void ResRegisterFastChannel(WfDataSet dataSet);
-
         void ResMsgPush(WfDataSet dataSet);
     }
 }

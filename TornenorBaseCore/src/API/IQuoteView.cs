@@ -20,7 +20,6 @@ namespace Tornenor.Base.API
         event SymDelegate AddPortfolio;
         event SymDelegate RemovePortfolio;
         event PortfolioDelegate CheckPortfolio;
-        event ObjectDelegate UserKeyDown;
 
         void SetFocus();
 

@@ -9,15 +9,6 @@ namespace Tornenor.Base.API
 
         double this[int index] { get; }
 
-        double First { get; }
-
-        double Last { get; }
-
-        /// <summary>
-        /// The n-th value back from the newest one; 0 gives Last.
-        /// </summary>
-        double LookBack(int n);
-
         /// <summary>
         /// The values as an array, index i belonging to bar i.
         /// </summary>

@@ -11,8 +11,6 @@ namespace Tornenor.Base.API
 
         void ResData(WfDataSet dataset);
 
-        void ResUserLogin(WfDataSet dataset);
-
         void ResBuyAvailable(WfDataSet dataset);
 
         void ResOrderInsert(WfDataSet dataset);
@@ -108,8 +106,6 @@ namespace Tornenor.Base.API
         void ResSpQuerySubscribeDistribution(WfDataSet dataset);
 
         void ResSpQuerySubscribeSuccess(WfDataSet dataset);
-
-        void ResClientLogin(WfDataSet dataset);
 
         void ResModifyClientInfo(WfDataSet dataset);
 

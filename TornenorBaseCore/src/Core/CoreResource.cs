@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Resources;
 using System.Windows;
-using Tornenor.Base.Util;
 
 namespace Tornenor.Base.Core
 {
@@ -70,7 +68,7 @@ namespace Tornenor.Base.Core
         }
 
         /// <summary>
-        /// 用指定主题替换当前主题; 未知的主题名使用默认主题.
+        /// 用指定主题替换当前主题.
         /// </summary>
         public static void SetTheme(string themeName)
         {
@@ -78,16 +76,7 @@ namespace Tornenor.Base.Core
             {
                 return;
             }
-            ResourceDictionary theme;
-            try
-            {
-                theme = LoadTheme(themeName);
-            }
-            catch (IOException ex)
-            {
-                WfLogger.Warn("主题 " + themeName + " 不存在, 使用 " + DefaultTheme + ": " + ex.Message);
-                theme = LoadTheme(DefaultTheme);
-            }
+            var theme = LoadTheme(themeName);
             var merged = Application.Current.Resources.MergedDictionaries;
             if (_theme != null)
             {

@@ -48,12 +48,6 @@ namespace Tornenor.Expression.Controls
                     AddButton(buttons, "是", MessageBoxResult.Yes, true, false);
                     AddButton(buttons, "否", MessageBoxResult.No, false, true);
                     break;
-                case MessageBoxButton.YesNoCancel:
-                    Result = MessageBoxResult.Cancel;
-                    AddButton(buttons, "是", MessageBoxResult.Yes, true, false);
-                    AddButton(buttons, "否", MessageBoxResult.No, false, false);
-                    AddButton(buttons, "取消", MessageBoxResult.Cancel, false, true);
-                    break;
                 default:
                     Result = MessageBoxResult.OK;
                     AddButton(buttons, "确定", MessageBoxResult.OK, true, true);
@@ -123,10 +117,6 @@ namespace Tornenor.Expression.Controls
                 case MessageBoxImage.Question:
                     mark = "?";
                     color = Color.FromRgb(39, 120, 200);
-                    break;
-                case MessageBoxImage.Warning:
-                    mark = "!";
-                    color = Color.FromRgb(230, 160, 0);
                     break;
                 case MessageBoxImage.Information:
                     mark = "i";

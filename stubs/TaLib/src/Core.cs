@@ -2,8 +2,8 @@
 // functions the indicators call, with TA-Lib's calling conventions. Each function reads the input
 // from startIdx to endIdx (inclusive), raises startIdx to its lookback, writes its results from
 // index 0 of the output array, and reports the input index of the first result (outBegIdx) and
-// the number of results (outNBElement). Bad arguments give a code other than Success; a range
-// shorter than the lookback gives Success with no results.
+// the number of results (outNBElement). A range shorter than the lookback gives Success with no
+// results.
 using System;
 
 namespace TicTacTec.TA.Library
@@ -13,9 +13,6 @@ namespace TicTacTec.TA.Library
         public enum RetCode
         {
             Success,
-            BadParam,
-            OutOfRangeStartIndex,
-            OutOfRangeEndIndex,
         }
 
         public enum MAType
@@ -53,12 +50,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx, inReal != null && outReal != null && optInTimePeriod >= 2);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             int n = optInTimePeriod;
             startIdx = Math.Max(startIdx, n);
             if (startIdx > endIdx)
@@ -99,12 +90,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx, inReal != null && outReal != null && optInTimePeriod >= 1);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             startIdx = Math.Max(startIdx, optInTimePeriod);
             int outIdx = 0;
             for (int i = startIdx; i <= endIdx; i++)
@@ -128,10 +113,9 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx, inReal != null && inVolume != null && outReal != null);
-            if (code != RetCode.Success)
+            if (startIdx > endIdx)
             {
-                return code;
+                return RetCode.Success;
             }
 
             double obv = inVolume[startIdx];
@@ -166,13 +150,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx,
-                inHigh != null && inLow != null && inClose != null && outReal != null && optInTimePeriod >= 2);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             int n = optInTimePeriod;
             startIdx = Math.Max(startIdx, n - 1);
             int outIdx = 0;
@@ -212,15 +189,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx,
-                inHigh != null && inLow != null && inClose != null && outSlowK != null && outSlowD != null &&
-                optInFastK_Period >= 1 && optInSlowK_Period >= 1 && optInSlowD_Period >= 1 &&
-                optInSlowK_MAType == MAType.Sma && optInSlowD_MAType == MAType.Sma);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             double[] fastK = FastK(endIdx, inHigh, inLow, inClose, optInFastK_Period);
             int first = optInFastK_Period - 1;
             double[] slowK = Average(endIdx, fastK, first, optInSlowK_Period);
@@ -251,14 +219,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx,
-                inHigh != null && inLow != null && inClose != null && outFastK != null && outFastD != null &&
-                optInFastK_Period >= 1 && optInFastD_Period >= 1 && optInFastD_MAType == MAType.Sma);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             double[] fastK = FastK(endIdx, inHigh, inLow, inClose, optInFastK_Period);
             int first = optInFastK_Period - 1;
             double[] fastD = Average(endIdx, fastK, first, optInFastD_Period);
@@ -277,21 +237,6 @@ namespace TicTacTec.TA.Library
             return RetCode.Success;
         }
 
-        private static RetCode CheckArgs(int startIdx, int endIdx, bool argsValid)
-        {
-            if (startIdx < 0)
-            {
-                return RetCode.OutOfRangeStartIndex;
-            }
-
-            if (endIdx < 0 || endIdx < startIdx)
-            {
-                return RetCode.OutOfRangeEndIndex;
-            }
-
-            return argsValid ? RetCode.Success : RetCode.BadParam;
-        }
-
         /// <summary>
         /// Sums of period values divided by divisor (the period for an average, 1 for a sum).
         /// </summary>
@@ -300,12 +245,6 @@ namespace TicTacTec.TA.Library
         {
             outBegIdx = 0;
             outNBElement = 0;
-            RetCode code = CheckArgs(startIdx, endIdx, inReal != null && outReal != null && period >= 2);
-            if (code != RetCode.Success)
-            {
-                return code;
-            }
-
             startIdx = Math.Max(startIdx, period - 1);
             int outIdx = 0;
             for (int i = startIdx; i <= endIdx; i++)

@@ -702,22 +702,6 @@ namespace Com.Tornenor.Net.Filter.Impl
                     return SYSTEM_ENTRY.IsMatch(Name);
                 }
             }
-
-            public void AddBefore(string name, IFilter filter)
-            {
-            }
-
-            public void AddAfter(string name, IFilter filter)
-            {
-            }
-
-            public void Replace(IFilter newFilter)
-            {
-            }
-
-            public void Remove()
-            {
-            }
         }
         #endregion
 
