@@ -11,6 +11,7 @@ using Com.Tornenor.Net.Protocol.Quote.Candlestick;
 using Com.Tornenor.Net.Protocol.Quote.GeneralSort;
 using Com.Tornenor.Net.Protocol.Quote.Init;
 using Com.Tornenor.Net.Protocol.Quote.Realtime;
+using Com.Tornenor.Net.Protocol.Quote.Server;
 using Com.Tornenor.Net.Protocol.Quote.StockTick;
 using Com.Tornenor.Net.Protocol.Quote.Trend;
 using Com.Tornenor.Net.Protocol.Quote.Utilities;
@@ -167,6 +168,7 @@ namespace Tornenor.Quote.Core
         {
             PrintConnInfo(sender as NetClient, "======连接建立======");
             QuoteManager.GetInitialInfo();
+            QuoteManager.GetServerTime();
         }
 
         private void QuoteSpCreated(object sender, NetEventArgs e)
@@ -396,6 +398,14 @@ namespace Tornenor.Quote.Core
                     GotGeneralSort((AnsGeneralSort)message);
                 }
             }
+            else if (message is AnsServerTime)
+            {
+                // 服务器时间(yyyyMMdd, HHmmss)按本地时间换成 Unix 秒, 状态栏时钟据此走时
+                var answer = (AnsServerTime)message;
+                var time = new DateTime(answer.Date / 10000, answer.Date / 100 % 100, answer.Date % 100,
+                    answer.Time / 10000, answer.Time / 100 % 100, answer.Time % 100);
+                MessageCenter.Instance().GotMessage(CtrlMessage.CreateMessage(MessageType.ServerTime, (uint)new DateTimeOffset(time).ToUnixTimeSeconds()));
+            }
         }
 
         /// <summary>
@@ -559,7 +569,7 @@ namespace Tornenor.Quote.Core
             var stock = answer.RealTime as HSStockRealTimeData;
             Security sec = QuoteCacheInstance.Instance().GetSecurity(code.Code);
             List<PriceVolItem> items = answer.PriceVolItems;
-            return CreateTrendList(code.CodeType, items.Count, i => items[i].NewPrice, i => items[i].Total, null,
+            return CreateTrendList(code, items.Count, i => items[i].NewPrice, i => items[i].Total, null,
                 stock != null && stock.Hand > 0 ? (int)stock.Hand : DefaultHand, sec != null ? sec.PrevClose : 0);
         }
 
@@ -575,7 +585,7 @@ namespace Tornenor.Quote.Core
             }
             var stock = answer.HisTrend.HisTrendHead.RealData as HSStockRealTimeData;
             List<StockCompHistoryData> items = answer.HisTrend.Data;
-            return CreateTrendList(code.CodeType, items.Count, i => items[i].NewPrice, i => items[i].Total, i => items[i].AvgPrice,
+            return CreateTrendList(code, items.Count, i => items[i].NewPrice, i => items[i].Total, i => items[i].AvgPrice,
                 stock != null && stock.Hand > 0 ? (int)stock.Hand : DefaultHand, prevClose);
         }
 
@@ -583,11 +593,11 @@ namespace Tornenor.Quote.Core
         /// 第 i 分钟的价格和累计成交量(股)换成分时序列; 价格为 0 的分钟沿用上一分钟(首分钟为昨收).
         /// 没有给出均价时按累计成交额 / 累计成交量计算.
         /// </summary>
-        private TrendList CreateTrendList(ushort codeType, int count, Func<int, uint> price, Func<int, uint> total,
+        private TrendList CreateTrendList(CodeInfo code, int count, Func<int, uint> price, Func<int, uint> total,
             Func<int, double> average, int hand, double prevClose)
         {
-            double unit = GetPriceUnit(codeType);
-            var list = new TrendList(count);
+            double unit = GetPriceUnit(code.CodeType);
+            var list = new TrendList(count) { Code = code.Code };
             double lastPrice = prevClose;
             double lastTotal = 0;
             double amount = 0;
@@ -601,7 +611,7 @@ namespace Tornenor.Quote.Core
                 double vol = total(i) - lastTotal;
                 lastTotal = total(i);
                 amount += vol * lastPrice;
-                list.Times[i] = ClockOf(codeType, i);
+                list.Times[i] = ClockOf(code.CodeType, i);
                 list.Prices[i] = lastPrice;
                 list.Vols[i] = vol / hand;
                 list.Amounts[i] = vol * lastPrice;
@@ -657,12 +667,14 @@ namespace Tornenor.Quote.Core
                 return null;
             }
             double unit = GetPriceUnit(code.CodeType);
+            Security sec = QuoteCacheInstance.Instance().GetSecurity(code.Code);
+            int hand = sec != null && sec.CurrentTick != null && sec.CurrentTick.Hand > 0 ? sec.CurrentTick.Hand : DefaultHand;
             return answer.Ticks.Select(t => new SimpleTick
             {
                 Code = code.Code,
                 Time = t.Time,
                 Price = t.Price / unit,
-                Total = t.Total,
+                Total = t.Total / hand,
                 TotalNum = t.TotalNum
             }).ToList();
         }
