@@ -1,4 +1,5 @@
 using System;
+using Tornenor.Base.Util;
 
 namespace Tornenor.Base.Common
 {
@@ -45,39 +46,25 @@ namespace Tornenor.Base.Common
         /// </summary>
         public double GetHighestPrice(int start, int end)
         {
-            return Extreme(Highs, start, end, true);
+            return Extreme(MathUtil.GetHighest(Highs, start, end, ItemCount));
         }
 
         public double GetLowestPrice(int start, int end)
         {
-            return Extreme(Lows, start, end, false);
+            return Extreme(MathUtil.GetLowest(Lows, start, end, ItemCount));
         }
 
         public double GetHighestVolume(int start, int end)
         {
-            return Extreme(Vols, start, end, true);
+            return Extreme(MathUtil.GetHighest(Vols, start, end, ItemCount));
         }
 
-        private double Extreme(double[] values, int start, int end, bool highest)
+        /// <summary>
+        /// MathUtil 对空区间给出 double.MinValue 或 double.MaxValue, 这里换成 0.
+        /// </summary>
+        private static double Extreme(double value)
         {
-            if (start < 0)
-            {
-                start = 0;
-            }
-            if (end > ItemCount)
-            {
-                end = ItemCount;
-            }
-            if (start >= end)
-            {
-                return 0;
-            }
-            var result = values[start];
-            for (int i = start + 1; i < end; i++)
-            {
-                result = highest ? Math.Max(result, values[i]) : Math.Min(result, values[i]);
-            }
-            return result;
+            return value == double.MinValue || value == double.MaxValue ? 0 : value;
         }
     }
 }

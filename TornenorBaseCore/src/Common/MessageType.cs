@@ -89,7 +89,6 @@ namespace Tornenor.Base.Common
         QuoteStatisticsPriceDistribute,
         QuoteTickStatisitc,
         REFRESH_CURRPAGE,
-        REMOVEAREAINFO,
         RefershTickData,
         RefreshCurQueryShare,
         RefreshCurQuerySp,
@@ -110,7 +109,6 @@ namespace Tornenor.Base.Common
         TickUpdated,
         TradeStatistics,
         TransformView,
-        UPDATEAREALIST,
         UnLockTrade
     }
 }

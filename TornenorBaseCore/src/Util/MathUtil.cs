@@ -4,8 +4,8 @@ namespace Tornenor.Base.Util
 {
     /// <summary>
     /// Indicator maths. Every Calc* output has one value per input bar (index i belongs to bar i),
-    /// NaN where the window is not yet full. A window whose highest and lowest value (or whose
-    /// total movement) is zero gives the neutral value 50.
+    /// NaN where the window is not yet full. A window whose highest and lowest value are equal
+    /// gives the neutral value 50.
     /// </summary>
     public static class MathUtil
     {
@@ -111,16 +111,11 @@ namespace Tornenor.Base.Util
                 psy[i] = (double)up / n * 100;
             }
 
-            for (int i = n + m - 1; i < close.Length; i++)
-            {
-                double sum = 0;
-                for (int p = i - m + 1; p <= i; p++)
-                {
-                    sum += psy[p];
-                }
-
-                psyma[i] = sum / m;
-            }
+            var values = new double[close.Length];
+            int begin;
+            int count;
+            TicTacTec.TA.Library.Core.Sma(n + m - 1, close.Length - 1, psy, m, out begin, out count, values);
+            Array.Copy(values, 0, psyma, begin, count);
         }
 
         /// <summary>
@@ -146,33 +141,17 @@ namespace Tornenor.Base.Util
 
         /// <summary>
         /// RSI(n) = SMA(MAX(C - C[-1], 0), n, 1) / SMA(ABS(C - C[-1]), n, 1) * 100, each SMA seeded
-        /// with the plain average of the first n changes, so the first value is at bar n.
+        /// with the plain average of the first n changes, so the first value is at bar n; 0 where
+        /// there is no movement, as TA-Lib's Rsi gives it.
         /// </summary>
         private static double[] Rsi(int n, double[] close)
         {
             var rsi = NaNArray(close.Length);
-            double up = 0;
-            double move = 0;
-            for (int i = 1; i < close.Length; i++)
-            {
-                double change = close[i] - close[i - 1];
-                if (i <= n)
-                {
-                    up += Math.Max(change, 0) / n;
-                    move += Math.Abs(change) / n;
-                }
-                else
-                {
-                    up = (Math.Max(change, 0) + (n - 1) * up) / n;
-                    move = (Math.Abs(change) + (n - 1) * move) / n;
-                }
-
-                if (i >= n)
-                {
-                    rsi[i] = move == 0 ? 50 : up / move * 100;
-                }
-            }
-
+            var values = new double[close.Length];
+            int begin;
+            int count;
+            TicTacTec.TA.Library.Core.Rsi(0, close.Length - 1, close, n, out begin, out count, values);
+            Array.Copy(values, 0, rsi, begin, count);
             return rsi;
         }
 

@@ -31,10 +31,10 @@ namespace WelreTro.Tests.Indicator
             MathUtil.CalcRsi(2, 3, 5, close, out double[] rsi1, out double[] rsi2, out double[] rsi3);
 
             // n = 2, changes 0, 0, +2, -1.
-            // bar 2: no movement -> 50. bar 3: up (0 + 2) / 2 = 1, move 1 -> 100.
+            // bar 2: no movement -> 0, as TA-Lib gives it. bar 3: up (0 + 2) / 2 = 1, move 1 -> 100.
             // bar 4: up (0 + 1) / 2 = 0.5, move (1 + 1) / 2 = 1 -> 50.
             Assert.True(double.IsNaN(rsi1[1]));
-            Assert.Equal(new[] { 50.0, 100, 50 }, new[] { rsi1[2], rsi1[3], rsi1[4] });
+            Assert.Equal(new[] { 0.0, 100, 50 }, new[] { rsi1[2], rsi1[3], rsi1[4] });
             // n = 3 at bar 3: up 2 / 3, move 2 / 3 -> 100; n = 5 never fills.
             Assert.Equal(100, rsi2[3], 9);
             Assert.True(double.IsNaN(rsi3[4]));
