@@ -3,6 +3,8 @@ using Xunit;
 
 namespace WelreTro.Tests.Base
 {
+    // Both settings classes save to the same user.config, so their tests never run in parallel
+    [Collection("UserConfig")]
     public class SettingsTests
     {
         [Fact]

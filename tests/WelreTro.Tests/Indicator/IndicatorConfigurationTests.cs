@@ -7,6 +7,8 @@ using Xunit;
 
 namespace WelreTro.Tests.Indicator
 {
+    // Both settings classes save to the same user.config, so their tests never run in parallel
+    [Collection("UserConfig")]
     public class IndicatorConfigurationTests
     {
         private static IndicatorConfig KdjConfig(int period)
