@@ -13,7 +13,7 @@
 // QUERY_ASSET_SINGLE_PRODUCT        OrderSpBuyViewModel, SubscribeSpViewModel, AssetSpModel, AssetTransferView ->
 //                                   当前余额 可用金额 股票余额 冻结金额 可取金额 市值
 // QUERY_ASSET                       AssetModel, AssetTransferView -> 当前余额 可用金额 股票余额 冻结金额 解冻金额 可取金额 上次余额 可取现金 市值
-// BUY_AVAILABLE(_SINGLE_PRODUCT)    OrderSpBuyViewModel.ResSpBuyAvailable -> max_buy_shares_num
+// BUY_AVAILABLE(_SINGLE_PRODUCT)    OrderBuyViewModel, OrderSpBuyViewModel -> max_buy_shares_num (a market order at the current price)
 // SELL_AVAILABLE_SINGLE_PRODUCT     OrderSpSellViewModel.ResSpSellAvailable -> r_stock_code, r_stkavl
 // ORDER_INSERT(_SINGLE_PRODUCT)     OrderSpBuyViewModel -> desc (pdt_status absent = accepted); OrderSpSellViewModel -> entrust_no
 //                                   (base_input absent = accepted); otherInfos ENTRUST_TOKEN
@@ -540,8 +540,8 @@ namespace Servers
         private Table BuyAvailable(Account a, Dictionary<string, string> req, bool sp)
         {
             var stock = _market.Find(Get(req, "STOCK_CODE") ?? "");
-            decimal price;
-            if (stock == null || stock.IsIndex || !TryAmount(req, "ENTRUST_PRICE", out price))
+            decimal price = LastPrice(Get(req, "STOCK_CODE") ?? "");
+            if (stock == null || stock.IsIndex || ((Get(req, "ENTRUST_PROP") ?? "0") == "0" && !TryAmount(req, "ENTRUST_PRICE", out price)))
             {
                 return Table.Refused("证券代码或价格不正确");
             }
