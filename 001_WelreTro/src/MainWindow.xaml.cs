@@ -44,7 +44,7 @@ namespace WelreTro {
     private Timer _timer;
     private TopMenu _topMenu;
     private static readonly Dictionary<string, string> TopMenuViews = new Dictionary<string, string> {
-      { "QuoteList", "QuoteHome" }, { "Trend", "GraphicTrend" }, { "Candle", "GraphicCandle" },
+      { "QuoteList", "QuoteHome" }, { "Trend", "GraphicCandle" }, { "Candle", "GraphicTrend" },
       { "Tick", "GraphicOhlc" }, { "PriceDistribute", "GraphicLine" }
     };
     #endregion
@@ -440,7 +440,7 @@ namespace WelreTro {
         }
           break;
         case MessageType.GotSetCurView: {
-          ////行情界面名换成顶部菜单的界面名, 如 "Trend-600000" 换成 "GraphicTrend-600000"
+          ////行情界面名换成顶部菜单的界面名, 如 "Trend-600000" 换成 "GraphicCandle-600000", 其分支禁用分时走势
           var items = ((string)message.Data).Split(new[] { '-' }, 2);
           string menuView;
           if (TopMenuViews.TryGetValue(items[0], out menuView)) {

@@ -5,7 +5,7 @@ namespace Tornenor.Base.Common
     /// </summary>
     public class CoreConstant
     {
-        public const string EntrustBsBuy = "EntrustBsBuy";
-        public const string EntrustBsSell = "EntrustBsSell";
+        public const string EntrustBsBuy = "1";
+        public const string EntrustBsSell = "2";
     }
 }

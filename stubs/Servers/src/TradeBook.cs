@@ -25,7 +25,7 @@
 // QUERY_TRADE_SINGLE_PRODUCT        TradeSpModel -> Symbol SPMC EntrustBs ("1", "2") BusinessAmount BusinessPrice BusinessBalance EntrustProp BusinessTime SBUSINESSNO
 // QUERY_HIS_TRADE                   QueryHisTrade -> stock_code stock_name entrust_bs ("1", "2") business_amount business_price business_balance occur_balance
 //                                   business_time init_date
-// QUERY_HIS_TRADE_SINGLE_PRODUCT    QuerySpHisTrade -> StockCode StockName EntrustBs (CoreConstant.EntrustBsBuy/Sell) BusinessAmount BusinessPrice
+// QUERY_HIS_TRADE_SINGLE_PRODUCT    QuerySpHisTrade -> StockCode StockName EntrustBs ("1", "2") BusinessAmount BusinessPrice
 //                                   BusinessBalance OccurBalance BusinessTime InitDate
 // QUERY_HIS_DELIVERY                QueryHisDelivery -> business_name stock_code stock_name entrust_bs ("2" buy, "1" sell) business_amount business_price
 //                                   business_balance occur_balance post_amount post_balance fare business_time occur_date
@@ -56,7 +56,9 @@
 //                                   AccountCode1 CustomerName IntegralTotalAmount IntegralFrozenAmount IntegralShareFrozenAmount
 //                                   IntegralCancelFrozenAmount IntegralShareCancelFrozenAmount IntegralLeftValue
 // OPEN_SEARCH_SINGLE_PRODUCT        CoreComm -> OPEN_FLAG
-// FUNDS_IN, FUNDS_IN_OUT, QUERY_ASSET_TRANSFER, QUERY_HIS_ASSET_TRANSFER   no handler reads a field; rows carry the transfer's own fields
+// FUNDS_IN, FUNDS_IN_OUT            AssetTransferViewModel -> ReturnCode, ErrorInfo
+// QUERY_ASSET_TRANSFER, QUERY_HIS_ASSET_TRANSFER   AssetTransferViewModel -> TRANSFER_DATE TRANSFER_TIME BUSINESS_NAME OCCUR_BALANCE
+//                                   BUSINESS_STATE SERIAL_NO REMARK
 // R_LOAD (common)                   NoticeViewModel -> data {NoticeId, Time (ms since 1970), Text}
 // R_QUERY_SHARE_INFO (common)       ShareInfo -> data [{Title, Message}]
 // R_SUGGEST (common)                SuggestViewModel -> ErrorNo "0", ErrorInfo

@@ -101,7 +101,7 @@ namespace WelreTro.Tests.Servers
             Assert.Equal("450", positions["800001"]);
             Assert.Equal(new[] { low }, open);
             Assert.Equal(0, withdraw.ReturnCode);
-            Assert.Equal(new[] { "800003 EntrustBsBuy", "800001 EntrustBsSell" }, history.Select(t => t["StockCode"] + " " + t["EntrustBs"]));
+            Assert.Equal(new[] { "800003 1", "800001 2" }, history.Select(t => t["StockCode"] + " " + t["EntrustBs"]));
             Assert.Equal(new[] { "800003 100", "800001 450" }, delivery.Select(d => d["stockcode"] + " " + d["postamount"]));
             Assert.Equal(new[] { "10000001", "2" }, new[] { match["CNAME_POSTBALANCE"], match["CNAME_BUSINESSAMOUNT"] });
             Assert.Equal(new[] { "600002", "-1530.00" }, new[] { lucky["CNAME_STOCKCODE"], lucky["CNAME_OCCURBALANCE"] });
