@@ -761,11 +761,12 @@ namespace WelreTro.Common
         #region IDisposable 成员
 
         /// <summary>
-        /// Dispose does nothing itself. Teardown happens in the window-closed handler set up in the
-        /// constructor, so calling Dispose does not unregister the view.
+        /// Dispose unregisters the view from CoreComm and the Messenger. The DataContext is still
+        /// disposed only by the window-closed handler set up in the constructor.
         /// </summary>
         public void Dispose()
         {
+            UnRegister();
         }
 
         #endregion
