@@ -34,8 +34,8 @@ namespace WelreTro.Core
 
         private readonly ConcurrentDictionary<string, ICommonAccept> _commonAcceptDictionary;
         /// <summary>
-        /// Maps an account to its ConcurrentDictionary of screens. The outer Dictionary itself is
-        /// not synchronized, and it is touched both from the network thread and from callers.
+        /// Maps an account to its ConcurrentDictionary of screens. The outer Dictionary is guarded
+        /// by a lock on itself, as it is touched both from the network thread and from callers.
         /// </summary>
         private readonly Dictionary<string, object> _userTradeAcceptDictionary;
 
@@ -629,18 +629,21 @@ namespace WelreTro.Core
             // An empty or null account never gets a registry.
             if (string.IsNullOrEmpty(key))
                 return null;
-            if (!_userTradeAcceptDictionary.ContainsKey(key))
+            lock (_userTradeAcceptDictionary)
             {
-                if (createIfNotExist)
+                if (!_userTradeAcceptDictionary.ContainsKey(key))
                 {
-                    _userTradeAcceptDictionary.Add(key, new ConcurrentDictionary<string, ITradeAccept>());
+                    if (createIfNotExist)
+                    {
+                        _userTradeAcceptDictionary.Add(key, new ConcurrentDictionary<string, ITradeAccept>());
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
-                else
-                {
-                    return null;
-                }
+                return (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[key];
             }
-            return (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[key];
         }
 
         /// <summary>
@@ -649,13 +652,16 @@ namespace WelreTro.Core
         /// </summary>
         public void UnRegisterTradeAcceptByUser(string userToken)
         {
-            if (_userTradeAcceptDictionary.ContainsKey(userToken))
+            lock (_userTradeAcceptDictionary)
             {
-                var dict = (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[userToken];
-                var values = dict.Values.ToList();
-                values.ForEach(accept => accept.Reset());
-                dict.Clear();
-                _userTradeAcceptDictionary.Remove(userToken);
+                if (_userTradeAcceptDictionary.ContainsKey(userToken))
+                {
+                    var dict = (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[userToken];
+                    var values = dict.Values.ToList();
+                    values.ForEach(accept => accept.Reset());
+                    dict.Clear();
+                    _userTradeAcceptDictionary.Remove(userToken);
+                }
             }
         }
 
@@ -665,13 +671,16 @@ namespace WelreTro.Core
         /// </summary>
         public void UnRegisterTradeAccept(string id)
         {
-            if (_userTradeAcceptDictionary.ContainsKey(CurrentAccount))
+            lock (_userTradeAcceptDictionary)
             {
-                var dict = (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[CurrentAccount];
-                if (dict.ContainsKey(id))
+                if (_userTradeAcceptDictionary.ContainsKey(CurrentAccount))
                 {
-                    ITradeAccept temp;
-                    dict.TryRemove(id, out temp);
+                    var dict = (ConcurrentDictionary<string, ITradeAccept>)_userTradeAcceptDictionary[CurrentAccount];
+                    if (dict.ContainsKey(id))
+                    {
+                        ITradeAccept temp;
+                        dict.TryRemove(id, out temp);
+                    }
                 }
             }
         }
@@ -682,12 +691,15 @@ namespace WelreTro.Core
         /// </summary>
         public void ResetTradeAccept()
         {
-            foreach (var dict in _userTradeAcceptDictionary.Values)
+            lock (_userTradeAcceptDictionary)
             {
-                var values = ((ConcurrentDictionary<string, ITradeAccept>)dict).Values.ToList();
-                values.ForEach(accept => accept.Reset());
+                foreach (var dict in _userTradeAcceptDictionary.Values)
+                {
+                    var values = ((ConcurrentDictionary<string, ITradeAccept>)dict).Values.ToList();
+                    values.ForEach(accept => accept.Reset());
+                }
+                _userTradeAcceptDictionary.Clear();
             }
-            _userTradeAcceptDictionary.Clear();
         }
 
         public void RegisterCommonAccept(string id, ICommonAccept accept)
@@ -742,10 +754,9 @@ namespace WelreTro.Core
                         // wait below.
                         ReqQueryTradeCodeInfo();	// 登录后查询价格阶梯
                         // Blocks until the QUERY_TRADE_CODE_INFO reply calls Set on myLoginEvent,
-                        // so the login reply is only forwarded to screens after the price-step
-                        // table has been loaded. This runs on the thread that delivered the login
-                        // reply; if the trade-code reply arrives on that same thread, or returns a
-                        // non-zero code (Set is then never called), the wait never ends.
+                        // so the login reply is only forwarded to screens after the trade-code
+                        // reply has arrived. Each reply is handled on its own pool thread, so the
+                        // trade-code reply is not held up by this wait.
                         myLoginEvent.WaitOne();
                         DispatcherHelper.CheckBeginInvokeOnUI(() =>
                         {
@@ -764,12 +775,11 @@ namespace WelreTro.Core
             }
             if (dataset.FuncNo == Define.QUERY_TRADE_CODE_INFO)  // 查询所有产品的价格阶梯
             {
+                // Releases the wait in the login branch whatever the return code. Set runs before
+                // the table is rebuilt, so the released thread can overlap with the refill below.
+                myLoginEvent.Set();
                 if (dataset.ReturnCode == 0)
                 {
-                    // Releases the wait in the login branch only on success; a failed trade-code
-                    // query leaves the login reply held forever. Set runs before the table is
-                    // rebuilt, so the released thread can overlap with the refill below.
-                    myLoginEvent.Set();
                     // The table is cleared and rebuilt from scratch on every successful reply. Add
                     // throws if the same STOCK_CODE appears twice in one reply, and the exception
                     // is caught and logged in HandleTradeMessage, which leaves the table half
