@@ -120,6 +120,9 @@ namespace WelreTro.View.Cash {
     /// </summary>
     private void applyButton_Click(object sender, RoutedEventArgs e) {
       // 申请
+      if(this.comboBoxBank.SelectedValue == null) {
+        return;
+      }
       String theBankAccount = this.comboBoxBank.SelectedValue.ToString();
       String theAmount = this.numericUpDownApplyAmount.Value.ToString();
       String theMoneyType = this.comboBoxMoneyType.SelectedIndex == 0 ? FXConstant.FX_MONEYTYPE_RMB : FXConstant.FX_MONEYTYPE_USD;
@@ -163,8 +166,8 @@ namespace WelreTro.View.Cash {
       base.ResCashInApply(dataset);
 
       // 提示申请结果
-      if(this.Visibility == System.Windows.Visibility.Visible) {
-        SynContext.Post(state => {
+      SynContext.Post(state => {
+        if(this.Visibility == System.Windows.Visibility.Visible) {
           if(dataset.ReturnCode == 0) {
             String applyId = dataset.Value[0]["ApplyID"];
             FXMessageManager.Instance().Show(
@@ -178,8 +181,8 @@ namespace WelreTro.View.Cash {
             FXMessageManager.Instance().Show(
               dataset.ErrorInfo, "申请失败", MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
           }
-        }, null);
-      }
+        }
+      }, null);
     }
 
     #endregion
