@@ -73,6 +73,9 @@ namespace WelreTro.View.Cash {
 		/// </summary>
 		private void applyButton_Click(object sender, RoutedEventArgs e) {
 			// 申请
+			if(this.comboBoxBank.SelectedValue == null) {
+				return;
+			}
 			String theBankAccount = this.comboBoxBank.SelectedValue.ToString();
 			String theAmount = this.numericUpDownAmount.Value.ToString();
 			String theApplyInfo = "您确定申请取出" + theAmount + "USD吗？";
@@ -117,8 +120,8 @@ namespace WelreTro.View.Cash {
 			base.ResCashOutApply(dataset);
 
 			// 提示申请结果
-			if(this.Visibility == System.Windows.Visibility.Visible) {
-				SynContext.Post(state => {
+			SynContext.Post(state => {
+				if(this.Visibility == System.Windows.Visibility.Visible) {
 					if(dataset.ReturnCode == 0) {
 						String applyId = dataset.Value[0]["ApplyID"];
 						FXMessageManager.Instance().Show(
@@ -132,8 +135,8 @@ namespace WelreTro.View.Cash {
 						FXMessageManager.Instance().Show(
 							dataset.ErrorInfo, "申请失败", MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
 					}
-				}, null);
-			}
+				}
+			}, null);
 		}
 
 		#endregion
