@@ -209,7 +209,9 @@ namespace WelreTro.View.Cash
             {
                 if (ListViewCashInOut.SelectedItems.Count > 0)
                 {
-                    foreach(object item in ListViewCashInOut.SelectedItems)
+                    object[] selectedItems = new object[ListViewCashInOut.SelectedItems.Count];
+                    ListViewCashInOut.SelectedItems.CopyTo(selectedItems, 0);
+                    foreach(object item in selectedItems)
                     {
                         // Reading properties by name works because rows are anonymous objects;
                         // these names must match the ones built in ResQueryClientCashInOut, or
