@@ -268,12 +268,13 @@ namespace WelreTro.View.Query
                         })
                         .ToList();
                 // The clear comes only after the merged list is fully built. If parsing throws,
-                // the rows already on screen stay as they were.
+                // the current models are shown unmerged instead.
                 _queryItemCollection.Clear();
                 collect.ForEach(ShowModel);
             }
             catch (Exception)
             {
+                OnDetail(null, null);
             }
         }
 
