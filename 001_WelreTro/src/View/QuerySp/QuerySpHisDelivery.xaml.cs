@@ -227,7 +227,8 @@ namespace WelreTro.View.QuerySp
 				dt.Columns.Add("序号");
 				// Numeric columns are typed Double so the spreadsheet holds numbers. Each value
 				// must therefore convert from its string form, which also applies to the
-				// comma-formatted sums and the "-" placeholders in grouped view.
+				// comma-formatted sums. Empty fields and the "-" placeholders in grouped view are written
+				// as empty cells.
 				dt.Columns[0].DataType = typeof(Double);
 				dt.Columns.Add("业务名称");
 				dt.Columns.Add("证券代码");
@@ -258,13 +259,13 @@ namespace WelreTro.View.QuerySp
                         model.StockCode, 
                         model.StockName, 
                         model.EntrustBs, 
-                        model.BusinessAmount, 
-                        model.BusinessPrice, 
-                        model.BusinessBalance, 
-                        model.OccurBalance, 
-                        model.PostAmount, 
-                        model.PostBalance, 
-                        model.Fare, 
+                        ToCell(model.BusinessAmount), 
+                        ToCell(model.BusinessPrice), 
+                        ToCell(model.BusinessBalance), 
+                        ToCell(model.OccurBalance), 
+                        ToCell(model.PostAmount), 
+                        ToCell(model.PostBalance), 
+                        ToCell(model.Fare), 
                         model.BusinessTime, 
                         model.InitDate 
                     });
@@ -310,13 +311,13 @@ namespace WelreTro.View.QuerySp
                 StockName = models.Key.StockName,
                 BusinessName = models.Key.BusinessName,
                 EntrustBs = models.Key.EntrustBs,
-                BusinessAmount = models.Sum(model => double.Parse(model.BusinessAmount)).ToString("N"),
-                BusinessBalance = models.Sum(model => double.Parse(model.BusinessBalance)).ToString("N2"),
-                BusinessPrice = (models.Sum(model => double.Parse(model.BusinessBalance)) / models.Sum(model => double.Parse(model.BusinessAmount))).ToString("N3"),
-                OccurBalance = models.Sum(model => double.Parse(model.OccurBalance)).ToString("N2"),
+                BusinessAmount = models.Sum(model => ParseOrZero(model.BusinessAmount)).ToString("N"),
+                BusinessBalance = models.Sum(model => ParseOrZero(model.BusinessBalance)).ToString("N2"),
+                BusinessPrice = (models.Sum(model => ParseOrZero(model.BusinessBalance)) / models.Sum(model => ParseOrZero(model.BusinessAmount))).ToString("N3"),
+                OccurBalance = models.Sum(model => ParseOrZero(model.OccurBalance)).ToString("N2"),
                 PostAmount = "-",
                 PostBalance = "-",
-                Fare = models.Sum(model => double.Parse(model.Fare)).ToString("N2"),
+                Fare = models.Sum(model => ParseOrZero(model.Fare)).ToString("N2"),
                 BusinessTime = "-",
                 InitDate = "-"
             }).ToList();
@@ -329,6 +330,16 @@ namespace WelreTro.View.QuerySp
 		{
 			QueryItemCollection.Clear();
 			HisDeliveryModels.ForEach(model => QueryItemCollection.Add(model));
+		}
+
+		private static double ParseOrZero(string value)
+		{
+			return string.IsNullOrEmpty(value) ? 0 : double.Parse(value);
+		}
+
+		private static object ToCell(string value)
+		{
+			return string.IsNullOrEmpty(value) || value == "-" ? (object)DBNull.Value : value;
 		}
         #endregion
     }
