@@ -200,8 +200,8 @@ namespace WelreTro.View.QuerySp
                 DataTable dataTable = new DataTable("table");
                 dataTable.Columns.Add("序号");
                 // Numeric columns are typed as double so the sheet holds numbers. Adding a row
-                // converts the model's strings, so an empty string in one of these fields can make
-                // the row add fail.
+                // converts the model's strings, and an empty string in one of these fields is
+                // written as an empty cell.
                 dataTable.Columns[0].DataType = typeof(double);
                 dataTable.Columns.Add("证券代码");
                 dataTable.Columns.Add("证券名称");
@@ -223,8 +223,8 @@ namespace WelreTro.View.QuerySp
                 {
                     dataTable.Rows.Add(
                         model.Index, model.StockCode, model.StockName,
-                        model.EntrustBs, model.BusinessAmount, model.BusinessPrice,
-                        model.BusinessBalance, model.OccurBalance, model.BusinessTime,
+                        model.EntrustBs, ToCell(model.BusinessAmount), ToCell(model.BusinessPrice),
+                        ToCell(model.BusinessBalance), ToCell(model.OccurBalance), model.BusinessTime,
                         model.InitDate);
                 }
 
@@ -285,9 +285,8 @@ namespace WelreTro.View.QuerySp
             int index = 1;
             // Summary rows group by code, name and the already-localised side text, so one
             // security traded both ways gives two rows. Indexes restart at 1 in group order, and
-            // time and date are blank because a group spans many trades. Every field is parsed
-            // with double.Parse, so an empty or non-numeric amount, balance or occur value in any
-            // trade throws here.
+            // time and date are blank because a group spans many trades. An empty amount, balance
+            // or occur value counts as zero, and a non-numeric one in any trade throws here.
             var list = HisTradeModels.GroupBy(model => new {model.StockCode, model.StockName, model.EntrustBs})
                 .Select(models =>
                     new HisTradeModel
@@ -296,12 +295,12 @@ namespace WelreTro.View.QuerySp
                         StockCode = models.Key.StockCode,
                         StockName = models.Key.StockName,
                         EntrustBs = models.Key.EntrustBs,
-                        BusinessAmount = models.Sum(model => double.Parse(model.BusinessAmount)).ToString("F"),
-                        BusinessBalance = models.Sum(model => double.Parse(model.BusinessBalance)).ToString("F"),
+                        BusinessAmount = models.Sum(model => ParseOrZero(model.BusinessAmount)).ToString("F"),
+                        BusinessBalance = models.Sum(model => ParseOrZero(model.BusinessBalance)).ToString("F"),
                         BusinessPrice =
-                            (models.Sum(model => double.Parse(model.BusinessBalance)) /
-                             models.Sum(model => double.Parse(model.BusinessAmount))).ToString("F"),
-                        OccurBalance = models.Sum(model => double.Parse(model.OccurBalance)).ToString("F"),
+                            (models.Sum(model => ParseOrZero(model.BusinessBalance)) /
+                             models.Sum(model => ParseOrZero(model.BusinessAmount))).ToString("F"),
+                        OccurBalance = models.Sum(model => ParseOrZero(model.OccurBalance)).ToString("F"),
                         BusinessTime = "",
                         InitDate = ""
                     })
@@ -309,6 +308,16 @@ namespace WelreTro.View.QuerySp
                 
             QueryItemCollection.Clear();
             list.ForEach(model => QueryItemCollection.Add(model));
+        }
+
+        private static double ParseOrZero(string value)
+        {
+            return string.IsNullOrEmpty(value) ? 0 : double.Parse(value);
+        }
+
+        private static object ToCell(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (object)DBNull.Value : value;
         }
 
         #endregion
