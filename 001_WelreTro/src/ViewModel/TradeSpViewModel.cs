@@ -50,7 +50,10 @@ namespace WelreTro.ViewModel
             {
                 // Each reply replaces the whole list, so duplicate business numbers are only
                 // checked within one reply.
-                TradeModels.Clear();
+                lock (_locker)
+                {
+                    TradeModels.Clear();
+                }
                 dataset.Value.ForEach(dictionary =>
                     {
                         var bussinessNo = dictionary["SBUSINESSNO"];
@@ -106,7 +109,10 @@ namespace WelreTro.ViewModel
         private void OnDetail()
         {
             TradeCollection.Clear();
-            TradeModels.ForEach(model => TradeCollection.Add(model));
+            lock (_locker)
+            {
+                TradeModels.ForEach(model => TradeCollection.Add(model));
+            }
         }
 
         private void OnCollect()
@@ -114,7 +120,12 @@ namespace WelreTro.ViewModel
             // Rows with the same symbol, name and side merge. Price is total balance over total
             // amount: amounts 100 and 300 with balances 1000 and 3300 give 4300 / 400 = 10.75.
             // Values are parsed with the current culture.
-            var result = TradeModels.GroupBy(model => new
+            List<TradeSpModel> tradeModels;
+            lock (_locker)
+            {
+                tradeModels = TradeModels.ToList();
+            }
+            var result = tradeModels.GroupBy(model => new
                 {
                     model.Symbol,
                     model.Name,
