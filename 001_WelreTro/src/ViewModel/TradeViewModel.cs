@@ -51,6 +51,8 @@ namespace WelreTro.ViewModel
 
         protected readonly object _locker;
 
+        private readonly System.Collections.Generic.List<TradeModel> _pendingTrades = new System.Collections.Generic.List<TradeModel>();
+
 
 
         #region Constructor
@@ -89,7 +91,8 @@ namespace WelreTro.ViewModel
                         // on the UI thread.
                         lock (_locker)
                         {
-                            var model = TradeCollection.FirstOrDefault(model1 => model1.BusinessNo == bussinessNo);
+                            var model = TradeCollection.FirstOrDefault(model1 => model1.BusinessNo == bussinessNo)
+                                ?? _pendingTrades.FirstOrDefault(model1 => model1.BusinessNo == bussinessNo);
                             if (model != null)
                             {
                                 System.Console.WriteLine("客户号：" + model.Account + " 业务号：" + model.BusinessNo);
@@ -100,6 +103,7 @@ namespace WelreTro.ViewModel
 
                             System.Console.WriteLine("业务号不存在，添加.");
                             var tradeModel = new TradeModel(dictionary);
+                            _pendingTrades.Add(tradeModel);
                             // The add is posted to the UI thread because the bound collection must
                             // change on the dispatcher thread.
                             DispatcherHelper.CheckBeginInvokeOnUI(() =>
@@ -107,6 +111,7 @@ namespace WelreTro.ViewModel
                                     lock (_locker)
                                     {
                                         TradeCollection.Add(tradeModel);
+                                        _pendingTrades.Remove(tradeModel);
                                     }
                                 });
                         }
