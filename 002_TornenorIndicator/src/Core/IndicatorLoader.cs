@@ -16,7 +16,7 @@ namespace Tornenor.Indicator.Core
     {
         private const string IndictorPath = "Indicator";
 
-        private static IndicatorLoader _instance;
+        private static volatile IndicatorLoader _instance;
         private static readonly object Locked = new object();
 
         public List<Type> IndicatorCollection { get; private set; }
@@ -39,11 +39,11 @@ namespace Tornenor.Indicator.Core
                 {
                     if (_instance == null)
                     {
-                        _instance = new IndicatorLoader { IndicatorCollection = new List<Type>(), IndicatorDictionary = new Dictionary<string, Type>() };
-                        // Init reads _instance directly, so it must run after the assignment
-                        // above; a second thread can see _instance set before Init finishes,
-                        // because the outer check is made without the lock.
-                        _instance.Init();
+                        var loader = new IndicatorLoader { IndicatorCollection = new List<Type>(), IndicatorDictionary = new Dictionary<string, Type>() };
+                        // The registry is filled before it is stored in _instance, so a thread
+                        // passing the outer check without the lock only sees it complete.
+                        loader.Init();
+                        _instance = loader;
                         //实例化单例配置文件加载类
                         IndicatorConfiguration.Instance();
                     }
@@ -64,13 +64,13 @@ namespace Tornenor.Indicator.Core
                 foreach (var attr in attrs)
                 {
                     var indicatorAttribute = attr as IndicatorAttribute;
-                    if (indicatorAttribute != null)
+                    if (indicatorAttribute != null && !IndicatorDictionary.ContainsKey(indicatorAttribute.Name))
                         IndicatorDictionary.Add(indicatorAttribute.Name, type);
                 }
             }
             // The whole scan is repeated here instead of reusing the types list above, so every
             // plug-in file is opened twice on start-up.
-            _instance.IndicatorCollection.AddRange(GetIndicatorListViaType<IndicatorBase>());
+            IndicatorCollection.AddRange(GetIndicatorListViaType<IndicatorBase>());
         }
 
         /// <summary>
