@@ -182,6 +182,13 @@ namespace Tornenor.Indicator
             // The walk starts lookbackTotal bars before startIdx, so the first real ADX lands on
             // startIdx.
             today = startIdx - lookbackTotal;
+            for (int i = 0; i < today; i++)
+            {
+                _pdiSeries.Add(Double.NaN);
+                _mdiSeries.Add(Double.NaN);
+                _adxSeries.Add(Double.NaN);
+                _adxrSeries.Add(Double.NaN);
+            }
             double prevHigh = inHigh[today];
             double prevLow = inLow[today];
             double prevClose = inClose[today];
@@ -301,7 +308,7 @@ namespace Tornenor.Indicator
 
             /* Calculate the first ADX.
              */
-            double prevADX = sumDX / SmoothingPeriod;
+            double prevADX = sumDX / (SmoothingPeriod > 1 ? SmoothingPeriod - 1 : 1);
             outReal[0] = prevADX;
             double sumADX = prevADX;
 
