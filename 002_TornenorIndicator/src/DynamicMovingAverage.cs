@@ -80,6 +80,8 @@ namespace Tornenor.Indicator
             spre.Caculate();
             lpre.Caculate();
 
+            _dddSeries.Clear();
+            _amaSeries.Clear();
             for (int idx = 0; idx < Count; idx++)
             {
                 // DDD is NaN wherever either average is still warming up, which with the defaults
