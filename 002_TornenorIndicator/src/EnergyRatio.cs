@@ -179,7 +179,14 @@ namespace Tornenor.Indicator
             double[] ma1 = new double[Count];
             // Each moving average starts Period-1 bars after CR's first real value, so its window
             // never covers the leading NaNs.
-            TicTacTec.TA.Library.Core.Sma(retStartIndex + (ShortMaPeriod - 1), Count - 1, cr, ShortMaPeriod, out outBegIdx, out outNbElement, ma1);
+            retCode = TicTacTec.TA.Library.Core.Sma(retStartIndex + (ShortMaPeriod - 1), Count - 1, cr, ShortMaPeriod, out outBegIdx, out outNbElement, ma1);
+            if (retCode != TicTacTec.TA.Library.Core.RetCode.Success || outNbElement == 0)
+            {
+                outBegIdx = 0;
+                outNbElement = Count;
+                for (int idx = 0; idx < Count; idx++)
+                    ma1[idx] = Double.NaN;
+            }
             // The average is moved forward (int)(period / 2.5) + 1 bars: 3 for 5, 5 for 10, 9 for
             // 20. The first moveIdx values become extra NaN padding and the last moveIdx results
             // are dropped, so the length stays outBegIdx + outNbElement.
@@ -196,7 +203,14 @@ namespace Tornenor.Indicator
 
             //MA2
             double[] ma2 = new double[Count];
-            TicTacTec.TA.Library.Core.Sma(retStartIndex + (MidMaPeriod - 1), Count - 1, cr, MidMaPeriod, out outBegIdx, out outNbElement, ma2);
+            retCode = TicTacTec.TA.Library.Core.Sma(retStartIndex + (MidMaPeriod - 1), Count - 1, cr, MidMaPeriod, out outBegIdx, out outNbElement, ma2);
+            if (retCode != TicTacTec.TA.Library.Core.RetCode.Success || outNbElement == 0)
+            {
+                outBegIdx = 0;
+                outNbElement = Count;
+                for (int idx = 0; idx < Count; idx++)
+                    ma2[idx] = Double.NaN;
+            }
             int moveIdx2 = (int)(MidMaPeriod / 2.5) + 1;
             for (int idx = 0; idx < outBegIdx + moveIdx2; idx++)
             {
@@ -210,7 +224,14 @@ namespace Tornenor.Indicator
 
             //MA3
             double[] ma3 = new double[Count];
-            TicTacTec.TA.Library.Core.Sma(retStartIndex + (LongMaPeriod - 1), Count - 1, cr, LongMaPeriod, out outBegIdx, out outNbElement, ma3);
+            retCode = TicTacTec.TA.Library.Core.Sma(retStartIndex + (LongMaPeriod - 1), Count - 1, cr, LongMaPeriod, out outBegIdx, out outNbElement, ma3);
+            if (retCode != TicTacTec.TA.Library.Core.RetCode.Success || outNbElement == 0)
+            {
+                outBegIdx = 0;
+                outNbElement = Count;
+                for (int idx = 0; idx < Count; idx++)
+                    ma3[idx] = Double.NaN;
+            }
             int moveIdx3 = (int)(LongMaPeriod / 2.5) + 1;
             for (int idx = 0; idx < outBegIdx + moveIdx3; idx++)
             {

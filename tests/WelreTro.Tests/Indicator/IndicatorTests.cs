@@ -76,6 +76,7 @@ namespace WelreTro.Tests.Indicator
         [InlineData("CR", "Period=3,ShortMaPeriod=2,MidMaPeriod=3,LongMaPeriod=4", "Ma2Series", 7, 248.97435897435903)]
         [InlineData("CR", "Period=3,ShortMaPeriod=2,MidMaPeriod=3,LongMaPeriod=4", "Ma3Series", 7, NaN)]
         [InlineData("CR", "Period=3,ShortMaPeriod=2,MidMaPeriod=3,LongMaPeriod=4", "Ma3Series", 13, 291.26623376623354)]
+        [InlineData("CR", "Period=10", "Ma1Series", 13, NaN)]
         [InlineData("EXPMA", "", "Exp1Series", 0, 10.0)]
         [InlineData("EXPMA", "", "Exp1Series", 1, 10.153846153846153)]
         [InlineData("EXPMA", "", "Exp1Series", 13, 15.412856748619296)]
