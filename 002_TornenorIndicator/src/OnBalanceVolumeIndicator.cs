@@ -31,14 +31,14 @@ namespace Tornenor.Indicator
         }
 
 
-        readonly DataSeries _obvSeries;
+        DataSeries _obvSeries;
         [IndicatorOut("OBV", "OBV", "#FFAFAFAF", IndicatorSharp.Line)]
         public ISeries ObvSeries
         {
             get { return this._obvSeries; }
         }
 
-        readonly DataSeries _maObvSeries;
+        DataSeries _maObvSeries;
         [IndicatorOut("MAOBV", "MAOBV", "#FFEBC005", IndicatorSharp.Line)]
         public ISeries MaObvSeries
         {
@@ -49,6 +49,9 @@ namespace Tornenor.Indicator
 
         public override void Caculate()
         {
+            this._obvSeries = new DataSeries();
+            this._maObvSeries = new DataSeries();
+
             // 计算 ObvSeries
             int outBeg;
             int outNum;
