@@ -75,6 +75,8 @@ namespace Tornenor.Indicator
         public override void Caculate()
         {
             double[] arrC = this.BarCollection.CloseDouble();
+            this.PsySeries.Clear();
+            this.PsymaSeries.Clear();
             if ((arrC == null) || (arrC.Length == 0))
             {
                 return;
