@@ -1024,16 +1024,19 @@ namespace Tornenor.Quote
             }
             else
             {
-                foreach (IQuoteView view in _viewList)
+                DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
-                    QuoteViewBase qv = view as QuoteViewBase;
-                    // Only visible views receive candles, unlike ticks and trends which go to
-                    // every view.
-                    if (qv != null && qv.Visibility == Visibility.Visible)
+                    foreach (IQuoteView view in _viewList)
                     {
-                        view.GotCandle(list);
+                        QuoteViewBase qv = view as QuoteViewBase;
+                        // Only visible views receive candles, unlike ticks and trends which go to
+                        // every view.
+                        if (qv != null && qv.Visibility == Visibility.Visible)
+                        {
+                            view.GotCandle(list);
+                        }
                     }
-                }
+                });
             }
         }
 
