@@ -516,10 +516,10 @@ namespace Tornenor.Quote.View.Candle
                 double x = (int)(count * (ItemWidth + ItemSpace)) + 0.5f + ChartLeft;
                 // Y positions are truncated to whole pixels before the 0.5 offset, so bodies and
                 // wicks of adjacent bars line up on the same pixel rows.
-                double high = (int)((highest - highs[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop;
-                double low = (int)((highest - lows[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop;
-                double open = (int)((highest - opens[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop;
-                double close = (int)((highest - closes[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop;
+                double high = highest != lowest ? (int)((highest - highs[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop : 0.5f + ChartTop;
+                double low = highest != lowest ? (int)((highest - lows[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop : 0.5f + ChartTop;
+                double open = highest != lowest ? (int)((highest - opens[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop : 0.5f + ChartTop;
+                double close = highest != lowest ? (int)((highest - closes[i]) / (highest - lowest) * ChartHeight) + 0.5f + ChartTop : 0.5f + ChartTop;
 
                 double min = open;
                 double max = close;
