@@ -53,7 +53,7 @@ namespace Tornenor.Quote.View.Candle
                     DrawingToolHostType = DrawingTool.EHostType.ECandleTechnicalIndex + GetIndictorListIndex(_currentIndicatorName);
                     // If that host type is already registered by another canvas, it is shifted by
                     // the list length so two panes showing the same indicator do not collide.
-                    if (DrawingTool.DrawingToolEngine.GetInstance().HostObjectList.ContainsKey(DrawingToolHostType))
+                    while (DrawingTool.DrawingToolEngine.GetInstance().HostObjectList.ContainsKey(DrawingToolHostType))
                     {
                         DrawingToolHostType += (int) IndicatorList.Count;
                     }
