@@ -810,8 +810,8 @@ namespace Tornenor.Quote.View.Candle
             var endPosX = GetPosXFromDate(Math.Max(startTime, endTime));
             var pointList = new List<Point>();
             // Times are ordered before conversion, so the range can be given either way round.
-            var startIndex = DrawItemStartIndex + (int) (startPosX/(ItemWidth + ItemSpace));
-            var endIndex = DrawItemStartIndex + (int) (endPosX/(ItemWidth + ItemSpace));
+            var startIndex = DrawItemStartIndex + (int) Math.Floor(startPosX/(ItemWidth + ItemSpace));
+            var endIndex = DrawItemStartIndex + (int) Math.Floor(endPosX/(ItemWidth + ItemSpace));
             for (int i=startIndex; i<=endIndex; i++)
             {
                 var pos = new Point(GetPosXFromDate(BarCollection.Date()[i]),
@@ -825,8 +825,8 @@ namespace Tornenor.Quote.View.Candle
         { 
             var startPosX = GetPosXFromDate(Math.Min(startTime, endTime));
             var endPosX = GetPosXFromDate(Math.Max(startTime, endTime));
-            var startIndex = DrawItemStartIndex + (int) (startPosX/(ItemWidth + ItemSpace));
-            var endIndex = DrawItemStartIndex + (int) (endPosX/(ItemWidth + ItemSpace));
+            var startIndex = DrawItemStartIndex + (int) Math.Floor(startPosX/(ItemWidth + ItemSpace));
+            var endIndex = DrawItemStartIndex + (int) Math.Floor(endPosX/(ItemWidth + ItemSpace));
             highPrice = QuoteUtil.GetHighOfHigh(BarCollection, startIndex, endIndex);
             // When several bars share the extreme value, the time of the earliest one is returned.
             for (int i=startIndex; i<=endIndex; i++)
@@ -850,7 +850,7 @@ namespace Tornenor.Quote.View.Candle
         public int GetIndexFromTime(long time)
         {
             var posX = GetPosXFromDate(time);
-            var index = DrawItemStartIndex +(int)(posX/(ItemWidth + ItemSpace));
+            var index = DrawItemStartIndex +(int)Math.Floor(posX/(ItemWidth + ItemSpace));
             return index;
         }
         private double GetPosYFromNum(Point pos)
