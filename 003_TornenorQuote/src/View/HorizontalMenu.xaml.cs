@@ -30,6 +30,7 @@ namespace Tornenor.Quote.View
         {
             container.Children.Clear();
             _menuCollection.Clear();
+            CurrentMenu = null;
         }
 
         private void Add(string key)
