@@ -640,13 +640,13 @@ namespace Tornenor.Quote.View.QuoteGroup
                 System.Data.DataSet dataSet = new System.Data.DataSet("QuoteListDataSet");
                 System.Data.DataTable table = new System.Data.DataTable("QuoteListDataTable");
                 // Columns are added in ColumNames order, so table.Columns[i] is the column just
-                // added. Quote_Name is typed string and the rest double.
+                // added. Quote_Name and Quote_Symbol are typed string and the rest double.
                 for (int i = 0; i < CurQuoteList.ColumNames.Length; i++)
                 {
                     //列名语言切换
                     string columnText = CoreResource.GetString(CurQuoteList.ColumNames[i]);
                     table.Columns.Add(columnText);
-                    if (CurQuoteList.ColumNames[i] == "Quote_Name")
+                    if (CurQuoteList.ColumNames[i] == "Quote_Name" || CurQuoteList.ColumNames[i] == "Quote_Symbol")
                     {
                         table.Columns[i].DataType = typeof(string);
                         continue;
