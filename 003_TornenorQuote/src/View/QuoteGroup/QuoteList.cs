@@ -331,6 +331,7 @@ namespace Tornenor.Quote.View.QuoteGroup
             _quoteRowList.Clear();
             _symbolMapQuoteRow.Clear();
             _securityList.Clear();
+            CurRowId = -1;
         }
 
         private bool ContainSecurity(string symbol)
@@ -390,6 +391,7 @@ namespace Tornenor.Quote.View.QuoteGroup
 
         private void Sort(string colname, bool sortFlag = true)
         {
+            QuoteRow selectedRow = CurRowId >= 0 && CurRowId < _quoteRowList.Count ? _quoteRowList[CurRowId] : null;
             _quoteRowList.Sort((row1, row2) =>
             {
                 if (colname == "Quote_Symbol")
@@ -442,19 +444,26 @@ namespace Tornenor.Quote.View.QuoteGroup
                 }
                 return 0;
             });
-            // After sorting, RowId is reassigned to match the new order. CurRowId still holds an
-            // index, so the highlight stays at the same position while the instrument under it may
-            // change.
+            // After sorting, RowId is reassigned to match the new order. CurRowId is moved to the
+            // selected row's new index, so the highlight follows the same instrument.
             for (int i = 0; i < _quoteRowList.Count; ++i)
             {
                 QuoteRow quoteRow = _quoteRowList[i];
                 quoteRow.RowId = i;
                 quoteRow.InitPos();
             }
+            if (selectedRow != null)
+            {
+                CurRowId = selectedRow.RowId;
+            }
 
             if (sortFlag)
             {
                 AdjustRowIdToShow();
+            }
+            if (selectedRow != null)
+            {
+                SetSelectedRect();
             }
             InvalidateVisual();
         }
@@ -1001,11 +1010,12 @@ namespace Tornenor.Quote.View.QuoteGroup
             if (columId == 0)//第一列宽度固定
                 return;
             // A divider hit reports the column to the right of the line, so dragging it resizes
-            // the previous column. Example: divider of column 3 at x=300, mouse at x=320 makes
+            // the previous visible column. Example: divider of column 3 at x=300, mouse at x=320 makes
             // ColumnWidth[2] 20 wider. Widths are clamped at 0.
+            int prevCol = columId == BeginColIdx ? LockColCount - 1 : columId - 1;
             double diff = mouseX - ColumnStartX[columId];
-            int newColumnWidth = (int)(ColumnWidth[columId - 1] + diff);
-            ColumnWidth[columId - 1] = newColumnWidth < 0 ? 0 : newColumnWidth;
+            int newColumnWidth = (int)(ColumnWidth[prevCol] + diff);
+            ColumnWidth[prevCol] = newColumnWidth < 0 ? 0 : newColumnWidth;
             CalcColunmStartX();
             foreach (var row in _quoteRowList)
             {
