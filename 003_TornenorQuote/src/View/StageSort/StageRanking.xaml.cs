@@ -267,6 +267,7 @@ namespace Tornenor.Quote.View.StageSort
         private void ListViewItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var item = StageRankingListView.SelectedItem as StageRankingModel;
+            if (item == null) return;
             Messenger.Default.Send(CtrlMessage.CreateMessage(MessageType.FocusNewGPDM, new SymbolField() { Symbol = item.Code }));
         }
 
