@@ -80,6 +80,8 @@ namespace Tornenor.Quote.View.StageSort
 
         private void ButtonOK_OnClick(object sender, RoutedEventArgs e)
         {
+            if (!startDatePicker.Value.HasValue || !endDatePicker.Value.HasValue)
+                return;
             // Close runs OnClosing, which hides the window and clears _viewModel. The pickers stay
             // readable afterwards because the window is only hidden.
             Close();
