@@ -435,13 +435,13 @@ namespace Tornenor.Quote.ViewModel
         /// <returns></returns>
         private int GetEndIndex(int start, CandleList candleList)
         {
-            // First candle on or after EndDate, so it may land after EndDate when that day has no
-            // candle; if none, the last candle is used.
+            // Last candle on or before EndDate, but never before start; if none is later, the last
+            // candle is used.
             for (int i = start; i < candleList.ItemCount; i++)
             {
                 if (candleList.Dates[i] >= EndDate)
                 {
-                    return i;
+                    return (candleList.Dates[i] > EndDate && i > start) ? i - 1 : i;
                 }
             }
 
