@@ -304,6 +304,10 @@ namespace Com.Tornenor.Net.Filter.Impl
                         {
                             // The first failing filter stops the loop. The error names that filter
                             // and the session.
+                            foreach (string n in removed)
+                            {
+                                namedEntry.Remove(n);
+                            }
                             throw new Exception("Clear(): " + e.Name + " in " + Session, m);
                         }
                         removed.Add(e2.Name);
@@ -342,6 +346,7 @@ namespace Com.Tornenor.Net.Filter.Impl
             catch (Exception e) {
                 // Unlinks the entry so the chain links are as they were before the add.
                 DeregisterImmediately(newEntry);
+                namedEntry.Remove(name);
                 throw new Exception("OnPostAdd(): " + name + ':' + filter + " in " + Session, e);
             }
         }
