@@ -299,6 +299,9 @@ namespace Com.Tornenor.Net {
             try {
                 _ioStream.EndWrite(ar);
             } catch (Exception e) {
+                lock (_writePendingData) {
+                    _sendingData = false;
+                }
                 RaiseConnException(e);
                 return;
             }
@@ -392,7 +395,7 @@ namespace Com.Tornenor.Net {
 
                 var ssl = new SslStream(stream, false, CertificateValidationCallback);
                 ssl.BeginAuthenticateAsClient(RemoteEndPoint.Address.ToString(), ClientCertificates,
-                    SslProtocols.Tls, true, OnAuthenticateAsClient, ssl);
+                    SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, true, OnAuthenticateAsClient, ssl);
             } catch (Exception e) {
                 RaiseConnException(e);
             }
@@ -458,14 +461,13 @@ namespace Com.Tornenor.Net {
         private void SslWrite() {
             try {
                 IMessage data;
-                if (_writePendingData.Count > 0 && _writePendingData.TryDequeue(out data)) {
-                    DoWrite(data);
-                    return;
-                }
-
                 lock (_writePendingData) {
-                    _sendingData = false;
+                    if (!_writePendingData.TryDequeue(out data)) {
+                        _sendingData = false;
+                        return;
+                    }
                 }
+                DoWrite(data);
             } catch (Exception e) {
                 lock (_writePendingData) {
                     _sendingData = false;
