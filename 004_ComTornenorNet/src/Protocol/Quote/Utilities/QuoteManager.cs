@@ -133,6 +133,7 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             };
 
             askData.AddRequest(reqData);
+            askData.CalculateSize();
 
             GetAnswerData(askData);
         }
@@ -165,8 +166,8 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             request.ColumnId = Math.Abs(columnId);
             request.Count = count;
             request.MarketType = marketType;
-            // Zero is not positive, so column 0 is always sent with Order 0.
-            if (columnId > 0)
+            // Zero counts as ascending, so column 0 is sent with Order 1.
+            if (columnId >= 0)
             {
                 request.Order = 1;
             }
@@ -200,7 +201,7 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             request.MarketType = 0x0800;
             request.Begin = begin;
             request.ColumnId = Math.Abs(columnId);
-            if (columnId > 0)
+            if (columnId >= 0)
             {
                 request.Order = 1;
             }
@@ -327,9 +328,10 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             request.SortType = sortType;
             request.RequestCount = count;
 
-            // CalculateSize is not called here, unlike the other helpers that build AskData.
+            // CalculateSize runs after the request is added, as in the other helpers that build AskData.
             var askData = new AskData(new DataHead(517));
             askData.AddRequest(request);
+            askData.CalculateSize();
             GetAnswerData(askData);
         }
 
@@ -339,9 +341,10 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
         public static void GetFinanceData()
         {
             var request = new Quote.Finance.ReqCurrentFinanceData();
-            // CalculateSize is not called here either.
+            // CalculateSize runs after the request is added here too.
             var askData = new AskData(new DataHead(2049));
             askData.AddRequest(request);
+            askData.CalculateSize();
             GetAnswerData(askData);
         }
 
