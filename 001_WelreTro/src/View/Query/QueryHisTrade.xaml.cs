@@ -127,8 +127,7 @@ namespace WelreTro.View.Query
 
         /// <summary>
         /// This also runs as a plain method with null arguments after each response. Any parse
-        /// failure inside is swallowed, and the shown rows are then left as they were before the
-        /// call.
+        /// failure inside is swallowed, and the detail rows are then shown instead.
         /// </summary>
         private void OnCollect(object sender, RoutedEventArgs e)
         {
@@ -163,6 +162,7 @@ namespace WelreTro.View.Query
             }
             catch (Exception)
             {
+                OnDetail(null, null);
             }
         }
 
