@@ -127,6 +127,7 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             // Fixed at 5 whatever period is asked for.
             reqDayData.PeriodNum = 5;
             data.AddRequest(reqDayData);
+            data.CalculateSize();
             GetAnswerData(data);
         }
         /// <summary>
@@ -299,10 +300,10 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             reqGeneralSort.MarketType = marketType;
             reqGeneralSort.SortType = sortType;
             reqGeneralSort.RequestCount = count;
-            // Uses the QuoteMessageType code rather than an InterestType one, and no CalculateSize
-            // call is made before sending.
+            // Uses the QuoteMessageType code rather than an InterestType one.
             AskData ask = new AskData(new DataHead((ushort)QuoteMessageType.GENERAL_SORT));
             ask.AddRequest(reqGeneralSort);
+            ask.CalculateSize();
             GetAnswerData(ask);
 
         }
@@ -315,6 +316,7 @@ namespace Com.Tornenor.Net.Protocol.Quote.Utilities
             ReqCurrentFinanceData request = new ReqCurrentFinanceData();
             AskData ask = new AskData(new DataHead((ushort)QuoteMessageType.QUOTE_DATA_BASE));
             ask.AddRequest(request);
+            ask.CalculateSize();
             GetAnswerData(ask);
 
         }
