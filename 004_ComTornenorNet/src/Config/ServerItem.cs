@@ -9,6 +9,13 @@ namespace Com.Tornenor.Net.Config
     {
         public string ServerName { get; set; }
 
+        /// <summary>
+        /// 行情服务器的登录用户和密码.
+        /// </summary>
+        public string User { get; set; }
+
+        public string Password { get; set; }
+
         public List<SiteItem> Sites { get; set; }
     }
 }

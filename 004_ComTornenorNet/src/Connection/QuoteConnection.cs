@@ -26,9 +26,10 @@ namespace Com.Tornenor.Net.Connection
 
             DataHead head = new DataHead(0x0102){Operator = 8};
             AskData askData = new AskData(head);
+            ServerItem server = config.GetServer(serverName);
             LoginRequest request = new LoginRequest();
-            request.User = "test";
-            request.Password = new HsDes().encode("test");
+            request.User = server.User;
+            request.Password = new HsDes().encode(server.Password);
 
             askData.AddRequest(request);
             askData.CalculateSize();

@@ -19,7 +19,8 @@ namespace Com.Tornenor.Net.Connection {
             : base(config, serverName, siteName) {
             var head = new DataHead(258) { Operator = 8 };
             var pkt = new AskData(head);
-            var req = new LoginRequest { User = "test", Password = new HsDes().encode("test") };
+            var server = config.GetServer(serverName);
+            var req = new LoginRequest { User = server.User, Password = new HsDes().encode(server.Password) };
             pkt.AddRequest(req);
 
             pkt.CalculateSize();

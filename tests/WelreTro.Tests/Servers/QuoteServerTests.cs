@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Com.Tornenor.Net;
 using Com.Tornenor.Net.Config;
@@ -8,10 +12,12 @@ using Com.Tornenor.Net.Protocol.Quote;
 using Com.Tornenor.Net.Protocol.Quote.AutoPush;
 using Com.Tornenor.Net.Protocol.Quote.Candlestick;
 using Com.Tornenor.Net.Protocol.Quote.Init;
+using Com.Tornenor.Net.Protocol.Quote.Login;
 using Com.Tornenor.Net.Protocol.Quote.Realtime;
 using Com.Tornenor.Net.Protocol.Quote.Server;
 using Com.Tornenor.Net.Protocol.Quote.Trend;
 using Com.Tornenor.Net.Protocol.Quote.Utilities;
+using Com.Tornenor.Net.Utilities;
 using Tornenor.Base.Common;
 using Xunit;
 
@@ -33,6 +39,35 @@ namespace WelreTro.Tests.Servers
         public void LoginCreatesTheSession(string server)
         {
             Assert.True(_fixture.Open(server).IsConnected);
+        }
+
+        [Fact]
+        public void LoginSendsTheUserOfTheServerList()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var config = new ServerConfig();
+            config.Servers.Add(new ServerItem
+            {
+                ServerName = ServerName.QuoteSp,
+                User = "guest",
+                Password = "pw",
+                Sites = new List<SiteItem> { new SiteItem { SiteName = "t", Host = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port } }
+            });
+            var session = new SpConnection(config, ServerName.QuoteSp, "t");
+            var frame = new byte[8 + AskData.HEAD_LENGTH + LoginRequest.LENGTH];
+
+            session.Connect();
+            using (var client = listener.AcceptTcpClient())
+            {
+                client.GetStream().ReadTimeout = 5000;
+                client.GetStream().ReadExactly(frame);
+            }
+            session.Close();
+            listener.Stop();
+
+            Assert.Equal("guest", Encoding.ASCII.GetString(frame, 28, 64).TrimEnd('\0'));
+            Assert.Equal(new HsDes().encode("pw"), Encoding.ASCII.GetString(frame, 92, 64).TrimEnd('\0'));
         }
 
         [Fact]
