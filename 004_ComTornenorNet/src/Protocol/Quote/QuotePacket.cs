@@ -56,15 +56,14 @@ namespace Com.Tornenor.Net.Protocol.Quote
         {
             int offset = 0;
             // Compression runs before encryption, and the length written is that of the encrypted
-            // block. Content is overwritten with its compressed form, so each further call
-            // compresses the result of the previous one.
+            // block. Content itself stays as it is, so each call writes the same frame.
             if (IsEncrypt)
             {
-                Content = ZLibUtil.Compress(Content);
+                var content = ZLibUtil.Compress(Content);
                 // Eight zero bytes are placed ahead of the compressed data inside the block that
                 // gets encrypted.
-                var buffer1 = new byte[Content.Length + 8];
-                System.Array.Copy(Content, 0, buffer1, 8, Content.Length);
+                var buffer1 = new byte[content.Length + 8];
+                System.Array.Copy(content, 0, buffer1, 8, content.Length);
                 buffer1 = EncryptUtils.Encrypt(buffer1);
                 int length1 = buffer1.Length;
                 var buf1 = new byte[8 + length1];
