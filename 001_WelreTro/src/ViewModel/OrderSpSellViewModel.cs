@@ -219,9 +219,10 @@ namespace WelreTro.ViewModel
                     if (Price != null && Quantity != null)
                     {
                         // Price and quantity are rounded here, before the confirmation text is
-                        // built, so the dialog shows exactly what is submitted. The quantity is
-                        // rounded to 0 decimals and then cast to int.
-                        var price = CommonUtil.FormatPriceDouble((double)Price, int.Parse(this.PriceDecimals));
+                        // built, so the dialog shows exactly what is submitted. The price keeps the
+                        // decimals the price box shows (PriceFormatString, e.g. "F2"); the quantity
+                        // is rounded to 0 decimals and then cast to int.
+                        var price = CommonUtil.FormatPriceDouble((double)Price, int.Parse(this.PriceFormatString.Substring(1)));
                         var quantity = (int)CommonUtil.FormatPriceDouble((double)Quantity, 0);
 
                         string message = CoreResource.GetString("以价格") + Symbol + "(" + CoreResource.GetString("名称") + SymbolName + "),";
