@@ -204,7 +204,7 @@ namespace Tornenor.Quote.View.BidAsk
             }
             else if (sender == KLineItem)
             {
-                OnForwardCandle(CanvasTick.RelatedSecurity.Code, CandleType.WEEKLY);
+                OnForwardCandle(CanvasTick.RelatedSecurity.Code, (int)CAPIInterface.CYCLE.CYCLE_DAY);
             }
             else if (sender == PriceDistributeItem)
             {
