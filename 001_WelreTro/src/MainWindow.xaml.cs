@@ -88,6 +88,7 @@ namespace WelreTro {
       }
       catch (Exception ex) {
         WfLogger.Error(ex);
+        throw;
       }
     }
     #endregion
