@@ -36,7 +36,8 @@ namespace WelreTro.Common
                 FilterKeyEvent(e);
                 OnUserKeyDown(e);
             };
-            // Teardown runs only when the hosting window closes, not when the control is unloaded.
+            // Teardown runs only when the hosting window closes or, in a Windows Forms host, the
+            // ParentPanel is disposed; not when the control is unloaded.
             // It disposes the DataContext if that is IDisposable and then unregisters from
             // CoreComm and the Messenger. Without it, the CoreComm singleton keeps a reference to
             // this view and keeps calling its handlers after the window is gone.
@@ -52,9 +53,8 @@ namespace WelreTro.Common
             Loaded += (sender, args) =>
                       {
                           // The window can only be found once the control is in a visual tree, so
-                          // the hookup waits for Loaded. A control loaded outside any window gets
-                          // null here and never tears itself down, and its registrations stay in
-                          // place.
+                          // the hookup waits for Loaded. A control hosted in a Windows Forms panel
+                          // gets null here and tears itself down when its ParentPanel is disposed.
                           Window w = Window.GetWindow(this);
                           if (w != null)
                           {
@@ -64,6 +64,10 @@ namespace WelreTro.Common
                               // UnRegister called several times when the window closes.
                               w.Closed += (o, eventArgs) => dispose();
                           }
+                          else if (ParentPanel != null)
+                          {
+                              ParentPanel.Disposed += (o, eventArgs) => dispose();
+                          }
                       };
             // Registration happens in the constructor, keyed by UniqueId, so the view receives
             // trade and common replies as soon as it is built, before it is loaded or shown.
@@ -71,8 +75,8 @@ namespace WelreTro.Common
         }
 
         /// <summary>
-        /// Hosts that place this WPF control in a Windows Forms panel can keep that panel here.
-        /// This class never reads or sets it itself.
+        /// Hosts that place this WPF control in a Windows Forms panel keep that panel here, so the
+        /// view tears itself down when the panel is disposed.
         /// </summary>
         public System.Windows.Forms.Panel ParentPanel { get; set; }
 

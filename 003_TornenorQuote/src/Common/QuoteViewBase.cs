@@ -29,7 +29,8 @@ namespace Tornenor.Quote.Common
                 };
 
             // The owning window is only reachable once the control is in a visual tree, so the
-            // close hook waits for Loaded; with no window, Clean is never called from here.
+            // close hook waits for Loaded; with no window, Clean runs when the ParentPanel of a
+            // Windows Forms host is disposed.
             Loaded += (sender, args) =>
                 {
                     var window = Window.GetWindow(this);
@@ -38,6 +39,10 @@ namespace Tornenor.Quote.Common
                         // Each Loaded adds another handler, so a view loaded more than once runs
                         // Clean that many times on close.
                         window.Closed += (o, eventArgs) => Clean();
+                    }
+                    else if (ParentPanel != null)
+                    {
+                        ParentPanel.Disposed += (o, eventArgs) => Clean();
                     }
                 };
 

@@ -12,7 +12,8 @@ namespace Com.Tornenor.Net.Protocol.Quote.Candlestick
     public class ReqDayData : IQuoteRequest
     {
         /// <summary>
-        /// 2+2+4+2+2 = 12 bytes of fields, leaving 12 bytes for the code info bytes at the end.
+        /// 2+2+4+2+2 = 12 bytes of fields and 8 of code info, padded with zeros to 24, the three
+        /// 8-byte units that AskData.CalculateSize reports.
         /// </summary>
         public const int LENGTH = 24;
 
